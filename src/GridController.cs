@@ -4073,7 +4073,7 @@ public class GridController : MonoBehaviour {
 	
 	void ShowVictory(string text, int points){
 		Transform t = Instantiate(floatingText) as Transform;
-		t.GetComponent<FloatingText>().UpdateText(text);
+		t.GetComponent<TextFade>().UpdateText(text);
 		StartCoroutine(AddScore(points));
 	}
 	

@@ -82,12 +82,12 @@ public class Menu_UI : MonoBehaviour
 
         score.text = "0";
 
-        if (levelData.targetType == LevelData.TargetType.NoTarget)
+        if (levelData.targetType == LevelData.TargetType.Score)
         {
             target.gameObject.SetActive(false);
             targetTypeIcon.gameObject.SetActive(false);
         }
-        else if (levelData.targetType != LevelData.TargetType.NoTarget)
+        else if (levelData.targetType != LevelData.TargetType.Score)
         {
             // Levels with a target show a target icon and hide the target-score label; levels
             // without one do the opposite.
@@ -108,7 +108,7 @@ public class Menu_UI : MonoBehaviour
             }
         }
 
-        if (levelData.limitType == LevelData.LimitType.MoveCount)
+        if (levelData.limitType == LevelData.LimitType.Moves)
         {
             limitHeading.text = "MOVES LEFT";
         }

@@ -1,0 +1,35 @@
+// Stand-in for the Android Native plugin's billing inventory, products and purchases (Google Play billing is absent).
+using System.Collections.Generic;
+
+public class AndroidProduct
+{
+	public string SKU;
+	public string title;
+	public string price;
+	public string priceCurrencyCode;
+	public string priceAmountMicros;
+}
+
+public class AndroidPurchase
+{
+	public string SKU;
+	public string originalJson;
+	public string signature;
+}
+
+public class AndroidInventory
+{
+	public List<AndroidProduct> products = new List<AndroidProduct>();
+	internal List<AndroidPurchase> purchases = new List<AndroidPurchase>();
+
+	// Null for a product that the store did not list.
+	public AndroidProduct GetProductDetails(string SKU)
+	{
+		return products.Find(p => p.SKU == SKU);
+	}
+
+	public bool IsProductPurchased(string SKU)
+	{
+		return purchases.Exists(p => p.SKU == SKU);
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for NGUI's UICenterOnChild (the NGUI UI library is absent).
+using UnityEngine;
+
+/// <summary>
+/// Keeps one child of a scrolled list centred and reports which one.
+/// </summary>
+public class UICenterOnChild : MonoBehaviour
+{
+	public delegate void OnCenterCallback(GameObject centeredObject);
+
+	public float springStrength = 8f;
+	public OnCenterCallback onCenter;
+
+	public GameObject centeredObject { get; private set; }
+
+	public void CenterOn(Transform target)
+	{
+		centeredObject = target.gameObject;
+		if (onCenter != null)
+			onCenter(centeredObject);
+	}
+}

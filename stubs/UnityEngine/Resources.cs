@@ -1,0 +1,86 @@
+// Stand-in for UnityEngine.Resources (the Unity engine is absent): prefab text files and placeholder images under
+// Assets/Resources, loaded once and kept.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		private static Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+		private static string assetsRoot;
+
+		// The Assets folder: the GAME_ASSETS setting, else the nearest Assets folder above the working directory
+		// or the program.
+		public static string AssetsRoot
+		{
+			get
+			{
+				if(assetsRoot == null)
+					assetsRoot = Environment.GetEnvironmentVariable("GAME_ASSETS") ?? Search(Environment.CurrentDirectory) ?? Search(AppContext.BaseDirectory);
+				return assetsRoot;
+			}
+			set { assetsRoot = value; }
+		}
+
+		private static string Search(string dir)
+		{
+			for(DirectoryInfo d = new DirectoryInfo(dir); d != null; d = d.Parent)
+				if(File.Exists(Path.Combine(d.FullName, "Assets", "Main.txt")))
+					return Path.Combine(d.FullName, "Assets");
+			return null;
+		}
+
+		internal static void Clear()
+		{
+			loaded.Clear();
+		}
+
+		public static Object Load(string path)
+		{
+			return Asset("Resources/" + path, null);
+		}
+
+		public static Object Load(string path, Type type)
+		{
+			return Asset("Resources/" + path, type);
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Asset("Resources/" + path, typeof(T)) as T;
+		}
+
+		// An asset by its path under Assets, without extension: a prefab (.txt) or an image (.png) as a Sprite or
+		// a Texture2D.
+		internal static Object Asset(string path, Type type)
+		{
+			bool image = type != null && (typeof(Sprite).IsAssignableFrom(type) || typeof(Texture).IsAssignableFrom(type));
+			string file = Path.Combine(AssetsRoot, path);
+			if(!image && File.Exists(file + ".txt"))
+				type = typeof(GameObject);
+			else if(File.Exists(file + ".png"))
+				type = type != null && typeof(Texture).IsAssignableFrom(type) ? typeof(Texture2D) : typeof(Sprite);
+			else
+				return null;
+			string key = type.Name + ":" + path;
+			Object found;
+			if(loaded.TryGetValue(key, out found))
+				return found;
+			if(type == typeof(GameObject))
+				found = Loader.LoadPrefab(file + ".txt");
+			else if(type == typeof(Texture2D))
+			{
+				Texture2D t = new Texture2D(1, 1);
+				t.LoadImage(File.ReadAllBytes(file + ".png"));
+				found = t;
+			}
+			else
+				found = new Sprite();
+			found.name = Path.GetFileName(path);
+			loaded[key] = found;
+			return found;
+		}
+	}
+}
