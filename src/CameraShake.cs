@@ -13,7 +13,7 @@ public class CameraShake : MonoBehaviour
 	public float megaAmount = 0.3f;
 	public float megaTime = 0.8f;
 	// Swings a second.
-	public float frequency = 25f;
+	public float frequency = 12f;
 
 	PlayerData playerData;
 	Vector3 restPosition;
@@ -24,10 +24,6 @@ public class CameraShake : MonoBehaviour
 	void Awake()
 	{
 		restPosition = transform.position;
-	}
-
-	void Start()
-	{
 		playerData = GameObject.FindGameObjectWithTag("GameManager").GetComponent<PlayerData>();
 	}
 

@@ -1,6 +1,7 @@
 // Stand-in for the servers of the absent services: the folder that holds their data, and the Facebook user that signs in.
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 public static class ServiceFolder
 {
@@ -52,10 +53,10 @@ public static class ServiceFolder
 		return folder;
 	}
 
-	// A file shipped beside the stand-ins (stubs/<relativePath>), looked for upwards from the working and program folders.
+	// A file shipped beside the stand-ins (stubs/<relativePath>), looked for upwards from the working, program and build folders.
 	internal static string Shipped(string relativePath)
 	{
-		foreach (string start in new string[] {Directory.GetCurrentDirectory(), AppContext.BaseDirectory})
+		foreach (string start in new string[] {Directory.GetCurrentDirectory(), AppContext.BaseDirectory, BuildFolder()})
 		{
 			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
 			{
@@ -67,5 +68,11 @@ public static class ServiceFolder
 			}
 		}
 		throw new FileNotFoundException("Shipped file not found: stubs/" + relativePath);
+	}
+
+	// The folder of this source file when it was built.
+	private static string BuildFolder([CallerFilePath] string sourceFile = "")
+	{
+		return System.IO.Path.GetDirectoryName(sourceFile);
 	}
 }

@@ -34,7 +34,8 @@ public class iTween : MonoBehaviour
 	Hashtable args;
 	string tweenName;
 	float duration;
-	float elapsed;
+	// Kept in double so that a sum of equal frame steps reaches the duration on the frame it should.
+	double elapsed;
 	bool ignoreTimeScale;
 	bool isLocal;
 	string loopType = "none";
@@ -177,7 +178,7 @@ public class iTween : MonoBehaviour
 		elapsed += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
 		if (elapsed < duration)
 		{
-			Apply(backwards ? 1f - elapsed / duration : elapsed / duration);
+			Apply((float)(backwards ? 1.0 - elapsed / duration : elapsed / duration));
 			return;
 		}
 
@@ -186,7 +187,7 @@ public class iTween : MonoBehaviour
 			elapsed -= duration;
 			if (loopType == "pingpong")
 				backwards = !backwards;
-			Apply(backwards ? 1f - elapsed / duration : elapsed / duration);
+			Apply((float)(backwards ? 1.0 - elapsed / duration : elapsed / duration));
 			return;
 		}
 

@@ -8,6 +8,7 @@ using System.Reflection;
 /// One handler of a button or toggle: a callback, or a method named on a target component with an
 /// optional string argument, as the menus' data wire them.
 /// </summary>
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
@@ -17,6 +18,11 @@ public class EventDelegate
 	public string argument;
 
 	Callback callback;
+
+	// Used when a copied object gets its own copy of the handler.
+	EventDelegate()
+	{
+	}
 
 	public EventDelegate(Callback callback)
 	{

@@ -3,7 +3,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// A checkbox of the options: a click flips it and runs its handlers; Set only moves it.
+/// A checkbox of the options: a click flips it and runs its handlers; Set only moves it. A disabled
+/// button on the same object takes no clicks, so the toggle does not take them either.
 /// </summary>
 public class UIToggle : MonoBehaviour
 {
@@ -12,6 +13,9 @@ public class UIToggle : MonoBehaviour
 
 	void OnClick()
 	{
+		UIButton button = GetComponent<UIButton>();
+		if (button != null && !button.isEnabled)
+			return;
 		value = !value;
 		EventDelegate.Execute(onChange);
 	}
@@ -21,5 +25,5 @@ public class UIToggle : MonoBehaviour
 		value = state;
 	}
 
-	internal override string ShowText() { return value ? "on" : "off"; }
+	internal override string ShowText() { return value ? "checked" : "unchecked"; }
 }

@@ -37,9 +37,11 @@ namespace UnityEngine
 			public string type;
 		}
 
+		// {a, b} builds the type through its constructor of that many values; {name=a, other=b} sets its fields.
 		private class Construct
 		{
 			public List<object> items;
+			public List<string> names = new List<string>();
 		}
 
 		private class Bare
@@ -234,6 +236,19 @@ namespace UnityEngine
 			if(value is Construct)
 			{
 				List<object> items = ((Construct)value).items;
+				List<string> names = ((Construct)value).names;
+				if(names.Count > 0)
+				{
+					object made = Activator.CreateInstance(type, true);
+					for(int i = 0; i < names.Count; i++)
+					{
+						FieldInfo f = type.GetField(names[i]);
+						if(f == null)
+							throw new FormatException(where + ": " + type.Name + " has no field " + names[i]);
+						f.SetValue(made, Convert(items[i], f.FieldType, roots, where));
+					}
+					return made;
+				}
 				foreach(ConstructorInfo c in type.GetConstructors())
 				{
 					ParameterInfo[] ps = c.GetParameters();
@@ -364,6 +379,26 @@ namespace UnityEngine
 				return s.Substring(start, i - start);
 			}
 
+			private bool Named()
+			{
+				Skip();
+				return NamedAt(i);
+			}
+
+			// Whether a "name=" pair starts at j, after spaces.
+			private bool NamedAt(int j)
+			{
+				while(j < s.Length && s[j] == ' ')
+					j++;
+				int start = j;
+				while(j < s.Length && (char.IsLetterOrDigit(s[j]) || s[j] == '_'))
+					j++;
+				int end = j;
+				while(j < s.Length && s[j] == ' ')
+					j++;
+				return end > start && j < s.Length && s[j] == '=';
+			}
+
 			public object ReadAll()
 			{
 				object v = Value();
@@ -399,6 +434,7 @@ namespace UnityEngine
 					char close = c == '(' ? ')' : c == '[' ? ']' : '}';
 					i++;
 					List<object> items = new List<object>();
+					List<string> names = new List<string>();
 					Skip();
 					if(i < s.Length && s[i] == close)
 						i++;
@@ -406,6 +442,11 @@ namespace UnityEngine
 					{
 						while(true)
 						{
+							if(c == '{' && Named())
+							{
+								names.Add(Word());
+								Expect('=');
+							}
 							items.Add(Value());
 							Skip();
 							if(i < s.Length && s[i] == ',')
@@ -418,13 +459,13 @@ namespace UnityEngine
 						}
 					}
 					if(c == '{')
-						return new Construct { items = items };
+						return new Construct { items = items, names = names };
 					return items;
 				}
 				if(c == '@' || c == '$')
 				{
 					int start = i + (c == '@' ? 1 : 0);
-					while(i < s.Length && s[i] != ',' && s[i] != ']' && s[i] != '}' && s[i] != ')')
+					while(i < s.Length && s[i] != ',' && s[i] != ']' && s[i] != '}' && s[i] != ')' && !(s[i] == ' ' && NamedAt(i)))
 						i++;
 					string path = s.Substring(start, i - start).Trim();
 					string type = null;

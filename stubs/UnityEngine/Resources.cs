@@ -56,14 +56,21 @@ namespace UnityEngine
 		// a Texture2D.
 		internal static Object Asset(string path, Type type)
 		{
-			bool image = type != null && (typeof(Sprite).IsAssignableFrom(type) || typeof(Texture).IsAssignableFrom(type));
 			string file = Path.Combine(AssetsRoot, path);
-			if(!image && File.Exists(file + ".txt"))
+			string other = null;
+			if(Directory.Exists(Path.GetDirectoryName(file)))
+				foreach(string f in Directory.GetFiles(Path.GetDirectoryName(file), Path.GetFileName(file) + ".*"))
+					if(Path.GetFileNameWithoutExtension(f) == Path.GetFileName(file) && !f.EndsWith(".txt"))
+						other = f;
+			bool asset = type != null && type != typeof(GameObject) && type != typeof(Object) && !typeof(Component).IsAssignableFrom(type);
+			if(!asset && File.Exists(file + ".txt"))
 				type = typeof(GameObject);
-			else if(File.Exists(file + ".png"))
-				type = type != null && typeof(Texture).IsAssignableFrom(type) ? typeof(Texture2D) : typeof(Sprite);
-			else
+			else if(other == null)
 				return null;
+			else if(!asset)
+				type = other.EndsWith(".png") ? typeof(Sprite) : typeof(Object);
+			else if(type == typeof(Texture))
+				type = typeof(Texture2D);
 			string key = type.Name + ":" + path;
 			Object found;
 			if(loaded.TryGetValue(key, out found))
@@ -73,11 +80,11 @@ namespace UnityEngine
 			else if(type == typeof(Texture2D))
 			{
 				Texture2D t = new Texture2D(1, 1);
-				t.LoadImage(File.ReadAllBytes(file + ".png"));
+				t.LoadImage(File.ReadAllBytes(other));
 				found = t;
 			}
 			else
-				found = new Sprite();
+				found = (Object)Activator.CreateInstance(type, true);
 			found.name = Path.GetFileName(path);
 			loaded[key] = found;
 			return found;
