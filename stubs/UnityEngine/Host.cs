@@ -50,6 +50,9 @@ namespace UnityEngine
 				GameObject target = Find(rest);
 				if(target == null)
 					return "no active object " + rest + "\n";
+				BoxCollider box = target.GetComponent<BoxCollider>();
+				if(box != null && !box.enabled)
+					return rest + " does not take clicks\n";
 				target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 				Frames(1);
 				return "";
@@ -75,9 +78,7 @@ namespace UnityEngine
 				Frames(2);
 				return "";
 			case "send":
-				int split = rest.LastIndexOf(' ');
-				string[] parts = rest.Split(' ');
-				return Send(parts);
+				return Send(rest.Split(' '));
 			case "show":
 				return Show(rest);
 			case "board":
