@@ -1,4 +1,4 @@
-// Stand-in for the Android Native plugin's AndroidInAppPurchaseManager (Google Play billing is absent): products from catalogue.json, purchases unpaid unless a test pays.
+// Stand-in for the Android Native plugin's AndroidInAppPurchaseManager (Google Play billing is absent): products from catalogue.json, purchases answered on the next frame, unpaid unless a test pays.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,7 +73,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 		if (!nextPurchasePaid)
 		{
 			Debug.Log("Billing: purchase of " + SKU + " not paid");
-			Raise(ActionProductPurchased, new BillingResult(BillingResult.NOT_PAID, "Payment not made for " + SKU));
+			AnswerLater(new BillingResult(BillingResult.NOT_PAID, "Payment not made for " + SKU));
 			return;
 		}
 		nextPurchasePaid = false;
@@ -89,7 +89,25 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 		inventory.purchases.Add(bought);
 		SavePurchases();
 		Debug.Log("Billing: purchase of " + SKU + " paid");
-		Raise(ActionProductPurchased, new BillingResult(BillingResult.OK, "Purchase successful.", bought));
+		AnswerLater(new BillingResult(BillingResult.OK, "Purchase successful.", bought));
+	}
+
+	// The store's purchase screen answers on the next frame, after the game has turned to waiting for it.
+	private static void AnswerLater(BillingResult result)
+	{
+		GameObject screen = new GameObject("Store Purchase Screen");
+		screen.AddComponent<PurchaseAnswer>().result = result;
+	}
+
+	private class PurchaseAnswer : MonoBehaviour
+	{
+		public BillingResult result;
+
+		void Update()
+		{
+			Destroy(gameObject);
+			Raise(ActionProductPurchased, result);
+		}
 	}
 
 	public void consume(string SKU)

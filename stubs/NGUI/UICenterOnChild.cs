@@ -13,6 +13,13 @@ public class UICenterOnChild : MonoBehaviour
 
 	public GameObject centeredObject { get; private set; }
 
+	// A list shown again centres again on the child it had centred, and reports it.
+	void OnEnable()
+	{
+		if (centeredObject != null && centeredObject.transform.parent == transform)
+			CenterOn(centeredObject.transform);
+	}
+
 	public void CenterOn(Transform target)
 	{
 		centeredObject = target.gameObject;

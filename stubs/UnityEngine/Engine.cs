@@ -31,8 +31,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach(Transform t in roots.ToArray())
-				foreach(GameObject go in t.Subtree())
-					Kill(go);
+				DestroyNow(t.owner);
 			roots.Clear();
 			invokes.Clear();
 			behaviours.Clear();
