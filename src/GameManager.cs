@@ -76,6 +76,7 @@ public class GameManager : MonoBehaviour
 	private void Start () 
 	{
 		playerData = GameObject.FindWithTag("GameManager").GetComponent<PlayerData>();
+		GetComponent<StatController>().LoadStats();
 
 		for(int i = 0; i < activeBoosts.Length; i++)
 			activeBoosts[i] = null;
@@ -632,6 +633,7 @@ public class GameManager : MonoBehaviour
 			GameObject.FindWithTag("Options").GetComponent<Menu_Options>().HideHomeIcon();
 			
 			playerData.Save();
+			sc.SaveStats();
 			
 			// Destroys the level once the game is over
 			Destroy(level);

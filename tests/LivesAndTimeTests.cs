@@ -68,6 +68,10 @@ public class LivesAndTimeTests
 			Assert.Equal("Level Failed", game.Get<MenuManager>("MenuManager").currentMenu.name);
 			AssertTimer("30:00", game.Get<LifeSystem>("GameManager").lifeTimer);
 			Assert.Contains("\"" + game.Get<LifeSystem>("GameManager").lifeTimer + "\"", game.Run("show Level Failed"));
+
+			// Retry goes back through Level Select, which opens Level Info for the same level.
+			game.Run("click Level Failed/Dropdown Selections/Grid/Retry", "wait 6");
+			Assert.Equal("LEVEL 1", Host.Find("Level Info/Dropdown Selections/Grid/Title").GetComponent<UILabel>().text);
 		}
 	}
 

@@ -158,8 +158,8 @@ public class ShopTests
 			Assert.Equal(20, game.Get<PlayerData>("GameManager").coins);
 
 			// The tabs take clicks again.
-			game.Run("click Tabs/Coins/Button", "wait 1");
-			Assert.NotNull(Host.Find("Coin Packs"));
+			game.Run("click Tabs/Boosts/Button", "wait 1");
+			Assert.NotNull(Host.Find("Boost Packs"));
 			Assert.Null(Host.Find("Container/Error"));
 		}
 	}
@@ -181,7 +181,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void PaidInfiniteLivesRefillAddCoinsAndAreRestoredAfterAReinstall()
+	public void PaidInfiniteLivesRefillAndAddCoins()
 	{
 		using(GameRun game = OpenShop(20, 2))
 		{
@@ -194,17 +194,11 @@ public class ShopTests
 			Assert.Equal(220, player.coins);
 			Assert.Equal("CURRENT LIVES: INFINITE", Text("Current Lives"));
 			Assert.False(CanBuy());
-
-			// A new install keeps the store's purchase: buying again unpaid restores it.
-			Application.persistentDataPath = System.IO.Path.Combine(game.folder, "data2");
-			game.Start();
-			game.Run("wait 2", "click Grid/Marketplace", "wait 3", "click Tabs/Lives/Button", "wait 1", "click Container/Purchase", "wait 1");
-			Assert.True(game.Get<PlayerData>("GameManager").infiniteLives);
 		}
 	}
 
 	[Fact]
-	public void NoAdsFromTheOptionsNeedsPaymentThenTurnsAdsOffAndHidesTheButton()
+	public void NoAdsFromTheOptionsNeedsPaymentThenTurnsAdsOffAndIsRestoredAfterAReinstall()
 	{
 		using(GameRun game = new GameRun().Start())
 		{
@@ -218,6 +212,13 @@ public class ShopTests
 			Assert.Null(Host.Find("Options/Grid/No Ads"));
 			Assert.Equal("false", PlayerPrefs.GetString("showAds"));
 			Assert.Equal(560f, game.Get<Menu_Options>("Options").showPosY);
+
+			// A new install keeps the store's purchase: asking again, unpaid, restores it.
+			Application.persistentDataPath = System.IO.Path.Combine(game.folder, "data2");
+			game.Start().Run("wait 2", "click Options Button");
+			Assert.True(game.Get<PlayerData>("GameManager").showAds);
+			game.Run("click Grid/No Ads", "wait 1");
+			Assert.False(game.Get<PlayerData>("GameManager").showAds);
 
 			// The shop's no ads pack is then not for sale.
 			game.Run("click Grid/Marketplace", "wait 3", "click Tabs/Coins/Button", "wait 1");

@@ -1,5 +1,6 @@
 // Stand-in for the Facebook Unity SDK's FB (the sign-in service is absent): users, friends and scores from the users file of the services folder.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Facebook;
@@ -23,17 +24,21 @@ public static class FB
 	public static string AccessToken { get; private set; }
 	public static bool IsLoggedIn { get; private set; }
 
-	// Each start of the game begins signed out.
+	// Each start of the game begins signed out. The SDK answers once it has loaded, on the next frame (through the
+	// caller's coroutine), so the Start of every object has run by then.
 	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
 	{
 		UserId = null;
 		AccessToken = null;
 		IsLoggedIn = false;
+		((MonoBehaviour)onInitComplete.Target).StartCoroutine(Initialised(onInitComplete));
+	}
+
+	private static IEnumerator Initialised(InitDelegate onInitComplete)
+	{
+		yield return null;
 		Debug.Log("FB: initialised");
-		if (onInitComplete != null)
-		{
-			onInitComplete();
-		}
+		onInitComplete();
 	}
 
 	// Logs in the user that ServiceFolder.FacebookUser names, or the first of the users file.

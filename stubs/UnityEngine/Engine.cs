@@ -44,12 +44,21 @@ namespace UnityEngine
 			Resources.Clear();
 		}
 
-		internal static IEnumerable<GameObject> SceneObjects()
+		internal static List<GameObject> SceneObjects()
 		{
-			foreach(Transform t in roots.ToArray())
-				foreach(GameObject go in t.Subtree())
-					if(!go.destroyed)
-						yield return go;
+			List<GameObject> all = new List<GameObject>();
+			foreach(Transform t in roots)
+				Collect(t, all);
+			return all;
+		}
+
+		private static void Collect(Transform t, List<GameObject> all)
+		{
+			if(t.destroyed)
+				return;
+			all.Add(t.owner);
+			foreach(Transform c in t.children)
+				Collect(c, all);
 		}
 
 		internal static void Report(Exception e)
