@@ -4,14 +4,21 @@ using Xunit;
 // The in-level HUD and the boosts used during a level (issue 9).
 public class BoostTests
 {
-	// Opens Level 1 from the main menu with the given boosts taken in Level Info, as a player does, and closes the
-	// tutorial that the first levels open.
+	// Opens a level (Level 1 unless named) from the main menu with the given boosts taken in Level Info, as a player
+	// does, and closes the tutorial that the first levels open.
 	static void PlayLevel(GameRun game, params string[] boosts)
 	{
+		PlayLevel(game, 1, boosts);
+	}
+
+	static void PlayLevel(GameRun game, int level, params string[] boosts)
+	{
 		PlayerData playerData = game.Get<PlayerData>("GameManager");
+		playerData.levelProgress = level;
 		playerData.boostMulti = 2;
 		playerData.boostPickaxe = 2;
-		game.Run("wait 2", "click Play", "wait 2", "click Level 1", "wait 2", "click Tabs/Boosts/Button", "wait 1");
+		playerData.boostHardHat = 2;
+		game.Run("wait 2", "click Play", "wait 2", "click Level " + level, "wait 2", "click Tabs/Boosts/Button", "wait 1");
 		foreach(string boost in boosts)
 			game.Run("click Grid/" + boost);
 		game.Run("click Grid/Play", "wait 4");
@@ -40,11 +47,12 @@ public class BoostTests
 		return Host.Find("Active Boosts/Slot " + slot + "/Highlight").GetComponent<UISprite>().alpha;
 	}
 
-	static string Row(GameRun game, int y)
+	// What the board shows at a cell: a sprite name, or "." when no tile is there.
+	static string Cell(GameRun game, int x, int y)
 	{
 		foreach(string line in game.Run("board").Split('\n'))
 			if(line.StartsWith(y + ":"))
-				return line;
+				return line.Substring(line.IndexOf(':') + 1).Trim().Split(' ')[x];
 		return null;
 	}
 
@@ -70,6 +78,7 @@ public class BoostTests
 			game.Run("click Slot 2", "wait 0.5");
 			Assert.False(input.boostInput);
 
+			Assert.Equal(1, PlayerPrefs.GetInt("boostTNT", 1));
 			game.Run("click Slot 0", "tap 4 4", "wait 3");
 			Assert.Equal("Boost t_pixel\n", game.Run("show Slot 0/Boost"));
 			Assert.Equal("Boost t_Boost_Pick\n", game.Run("show Slot 1/Boost"));
@@ -88,11 +97,13 @@ public class BoostTests
 			PlayLevel(game, "tnt");
 			game.Run("click Slot 0", "tap 4 4");
 			Assert.Equal(Tile.TileType.TNT, TileAt(game, 4, 4).tileType);
-			Assert.Contains(" t_tnt ", Row(game, 4));
+			Assert.Equal("t_tnt", Cell(game, 4, 4));
 			game.Run("wait 0.55");
-			for(int y = 3; y <= 5; y++)
-				Assert.Contains("Rough . . . t_", Row(game, y));
-			Assert.DoesNotContain(" . ", Row(game, 2));
+			for(int x = 3; x <= 5; x++)
+				for(int y = 3; y <= 5; y++)
+					Assert.Equal(".", Cell(game, x, y));
+			Assert.NotEqual(".", Cell(game, 2, 4));
+			Assert.NotEqual(".", Cell(game, 4, 6));
 			game.Run("wait 3");
 			Assert.DoesNotContain(".", game.Run("board"));
 			Assert.True(game.Get<GameManager>("GameManager").currentScore >= 1500);
@@ -106,18 +117,17 @@ public class BoostTests
 		{
 			PlayLevel(game, "pickaxe", "pickaxe");
 			game.Run("click Slot 0", "tap 1 1");
-			Assert.Contains(" . ", Row(game, 1));
-			Assert.DoesNotContain(" . ", Row(game, 0));
-			Assert.DoesNotContain(" . ", Row(game, 2));
+			Assert.Equal(".", Cell(game, 1, 1));
+			Assert.NotEqual(".", Cell(game, 1, 2));
+			Assert.NotEqual(".", Cell(game, 2, 1));
 			game.Run("wait 3");
 
 			MakePlutonium(game, 5, 5);
 			game.Run("click Slot 1", "tap 5 5");
-			Assert.Contains(" . . . ", Row(game, 5));
-			Assert.Contains(" . ", Row(game, 4));
-			Assert.Contains(" . ", Row(game, 6));
-			Assert.DoesNotContain(" . ", Row(game, 3));
-			Assert.DoesNotContain(" . ", Row(game, 7));
+			foreach(int[] cell in new[] { new[] { 5, 5 }, new[] { 4, 5 }, new[] { 6, 5 }, new[] { 5, 4 }, new[] { 5, 6 } })
+				Assert.Equal(".", Cell(game, cell[0], cell[1]));
+			Assert.NotEqual(".", Cell(game, 4, 4));
+			Assert.NotEqual(".", Cell(game, 6, 6));
 		}
 	}
 
@@ -126,7 +136,6 @@ public class BoostTests
 	{
 		using(GameRun game = new GameRun().Start())
 		{
-			game.Get<PlayerData>("GameManager").boostHardHat = 2;
 			PlayLevel(game, "hardhat", "hardhat");
 			GameManager gameManager = game.Get<GameManager>("GameManager");
 			int moves = gameManager.limit;
@@ -136,6 +145,23 @@ public class BoostTests
 			MakePlutonium(game, 4, 4);
 			game.Run("click Slot 1", "tap 4 4", "wait 2");
 			Assert.Equal(moves + 15, gameManager.limit);
+		}
+	}
+
+	[Fact]
+	public void OnATimedLevelTheHardHatAddsTenSecondsAndTheTimerRunsOnFromThere()
+	{
+		using(GameRun game = new GameRun().Start())
+		{
+			PlayLevel(game, 6, "hardhat");
+			GameManager gameManager = game.Get<GameManager>("GameManager");
+			Assert.False(gameManager.bMoves);
+			int seconds = gameManager.limit;
+			game.Run("click Slot 0", "tap 4 4", "wait 2");
+			Assert.InRange(gameManager.limit, seconds + 7, seconds + 9);
+			game.Run("wait 3");
+			Assert.InRange(gameManager.limit, seconds + 4, seconds + 6);
+			Assert.Equal("Amount \"" + CustomTime.ConvertSecondsToTime(gameManager.limit) + "\"\n", game.Run("show Limit/Amount"));
 		}
 	}
 
@@ -217,6 +243,7 @@ public class BoostTests
 			Assert.Equal(2, System.Array.FindAll(GameObject.FindGameObjectsWithTag("ShovelParticle"), p => !p.GetComponent<ShovelParticle>().canUse).Length);
 			game.Run("click Slot 0", "wait 0.5");
 			Assert.NotNull(GameObject.FindWithTag("Shovel"));
+			// The left half, first under the press, goes to the bottom right.
 			game.Run("swipe 2 5 6 2");
 			game.Run("click Slot 0", "wait 0.5");
 			Assert.Null(GameObject.FindWithTag("Shovel"));

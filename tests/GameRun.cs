@@ -42,6 +42,7 @@ public class GameRun : IDisposable
 	// Saves PlayerPrefs as quitting does and starts again.
 	public GameRun Restart(string scene = null)
 	{
+		Assert.Empty(Engine.errors);
 		Run("quit");
 		return Start(scene);
 	}

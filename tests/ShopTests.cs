@@ -78,6 +78,25 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void OverLevelSelectTheShopOpensAboveItAndClosingGivesBackTheLevelIcons()
+	{
+		using(GameRun game = new GameRun().Start())
+		{
+			game.Run("wait 2", "click Play", "wait 3", "click Options Button", "click Grid/Marketplace", "wait 3");
+			MenuManager menus = game.Get<MenuManager>("MenuManager");
+			Assert.Equal("Level Select", menus.currentMenu.name);
+			Assert.Equal("Marketplace", menus.secondaryMenu.name);
+			Assert.NotNull(Host.Find("Boost Packs"));
+			Assert.False(Host.Find("Level Icons/Level 1").GetComponent<BoxCollider>().enabled);
+
+			game.Run("click Marketplace/Close", "wait 3");
+			Assert.Null(Host.Find("Anchor - Center/Marketplace"));
+			Assert.Equal("Level Select", menus.currentMenu.name);
+			Assert.True(Host.Find("Level Icons/Level 1").GetComponent<BoxCollider>().enabled);
+		}
+	}
+
+	[Fact]
 	public void BuyingABoostTakesItsCostAddsOneAndSaves()
 	{
 		using(GameRun game = OpenShop(20, 5))

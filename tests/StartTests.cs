@@ -97,3 +97,39 @@ public class StartTests
 		}
 	}
 }
+
+public class TutorialTests
+{
+	static GameObject Centred()
+	{
+		return Host.Find("Tutorial/Dropdown Selections/Grid").GetComponent<UICenterOnChild>().centeredObject;
+	}
+
+	[Fact]
+	public void TheTutorialOpensByItselfOnItsLevelsAndFromTheOptionsPausingTheGameUntilClosed()
+	{
+		using(GameRun game = new GameRun().Start())
+		{
+			PlayerData data = game.Get<PlayerData>("GameManager");
+			data.levelProgress = 2;
+			data.Save();
+			game.Run("wait 2", "click Play", "wait 2", "click Level 2", "wait 2", "click Grid/Play", "wait 4");
+			// Level 2 at progress 2 opens the second page.
+			Assert.Equal("Specials", Centred().name);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.False(game.Get<InputController>("GameCamera").canInput);
+			game.Run("click Tutorial/Close", "wait 2");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(game.Get<InputController>("GameCamera").canInput);
+			Assert.Contains("UI SP Portrait", game.Run("show Anchor - Center"));
+
+			Menu_Tutorial.centerChild = 3;
+			game.Run("click Options Button", "wait 1", "click Grid/Tutorial", "wait 2");
+			Assert.Equal("Targets", Centred().name);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal(0, Menu_Tutorial.centerChild);
+			game.Run("click Tutorial/Close", "wait 2");
+			Assert.Equal(1f, Time.timeScale);
+		}
+	}
+}

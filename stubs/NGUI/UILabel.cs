@@ -8,5 +8,5 @@ public class UILabel : UIWidget
 {
 	public string text = "";
 
-	internal override string ShowText() { return "\"" + text + "\""; }
+	internal override string ShowText() { return alpha == 0f ? "(hidden)" : "\"" + text + "\""; }
 }

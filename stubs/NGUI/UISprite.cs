@@ -8,5 +8,5 @@ public class UISprite : UIBasicSprite
 {
 	public string spriteName = "";
 
-	internal override string ShowText() { return spriteName; }
+	internal override string ShowText() { return alpha == 0f ? "(hidden)" : spriteName; }
 }

@@ -74,6 +74,11 @@ namespace UnityEngine
 		{
 			state = stateName;
 		}
+
+		internal override string ShowText()
+		{
+			return runtimeAnimatorController == null ? null : runtimeAnimatorController.name;
+		}
 	}
 
 	public class ParticleSystem : Component

@@ -364,6 +364,14 @@ namespace UnityEngine
 					Call(b, "LateUpdate");
 			}
 			RunCoroutines(true);
+			DestroyDue();
+			Input.EndFrame();
+		}
+
+		// The end-of-frame destruction; the host also calls it after acting between frames, as input
+		// handled inside a frame would be followed by it.
+		internal static void DestroyDue()
+		{
 			foreach(KeyValuePair<Object, float> d in toDestroy.ToArray())
 			{
 				if(Time.time < d.Value)
@@ -372,7 +380,6 @@ namespace UnityEngine
 				DestroyNow(d.Key);
 			}
 			behaviours.RemoveAll(b => b.destroyed);
-			Input.EndFrame();
 		}
 	}
 }

@@ -11,7 +11,8 @@ namespace UnityEngine
 {
 	public static class Host
 	{
-		public static float frameTime = 1f / 30f;
+		// A step that binary floats hold exactly, so that game time adds up without rounding.
+		public static float frameTime = 1f / 32f;
 		public static bool quit;
 
 		// Starts the scene file (Assets/Main.txt when none is named) with PlayerPrefs read from their file.
@@ -54,6 +55,7 @@ namespace UnityEngine
 				if(box != null && !box.enabled)
 					return rest + " does not take clicks\n";
 				target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+				Engine.DestroyDue();
 				Frames(1);
 				return "";
 			case "swipe":
@@ -104,6 +106,7 @@ namespace UnityEngine
 				if(go == null)
 					continue;
 				go.SendMessage(parts[parts.Length - 1 - argCount], argCount == 1 ? parts[parts.Length - 1] : null);
+				Engine.DestroyDue();
 				Frames(1);
 				return "";
 			}
