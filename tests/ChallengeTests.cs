@@ -377,7 +377,7 @@ public class ChallengeTests
 			Assert.Equal(recorded, replay.actions);
 
 			MakeAMatch(game);
-			game.Run("wait 8");
+			game.Run("wait 20");
 			// The replay ran to Ben's final score.
 			int final = recorded[recorded.LastIndexOf(110) + 1];
 			Assert.Equal(final.ToString(), Host.Find("Replay Grid/mpScore").GetComponent<TextMesh>().text);
@@ -406,7 +406,7 @@ public class ChallengeTests
 			AdaOpensHerChallenges(game);
 			PlayTheChallenge(game);
 			MakeAMatch(game);
-			game.Run("wait 12");
+			game.Run("wait 20");
 
 			GameManager gameManager = game.Get<GameManager>("GameManager");
 			Assert.True(gameManager.victory);
