@@ -103,7 +103,7 @@ namespace UnityEngine
 
 		private static object Map(object value, Dictionary<object, object> map)
 		{
-			if(value == null || value is string || value.GetType().IsValueType && !(value is IList))
+			if(value == null || value is string || value.GetType().IsValueType)
 				return value;
 			object mapped;
 			if(value is Object)

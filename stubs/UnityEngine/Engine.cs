@@ -97,13 +97,12 @@ namespace UnityEngine
 		internal static void AddToScene(GameObject go)
 		{
 			SetInScene(go, true);
-			if(!roots.Contains(go.transform) && go.transform.parentTransform == null)
-				roots.Add(go.transform);
-			if(go.activeInHierarchy)
-				Wake(go);
+			roots.Add(go.transform);
+			Wake(go);
 		}
 
-		private static void Wake(GameObject root)
+		// Awake and OnEnable for what is active under the root.
+		internal static void Wake(GameObject root)
 		{
 			foreach(GameObject go in root.transform.Subtree())
 			{

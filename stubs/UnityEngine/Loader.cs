@@ -62,8 +62,7 @@ namespace UnityEngine
 			}
 			Application.loadedLevelName = Path.GetFileNameWithoutExtension(file);
 			foreach(GameObject go in roots)
-				if(go.activeInHierarchy)
-					Engine.AddToScene(go);
+				Engine.Wake(go);
 			return roots;
 		}
 

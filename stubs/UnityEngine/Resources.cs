@@ -56,6 +56,10 @@ namespace UnityEngine
 		// a Texture2D.
 		internal static Object Asset(string path, Type type)
 		{
+			string asked = (type == null ? "" : type.Name) + "?" + path;
+			Object found;
+			if(loaded.TryGetValue(asked, out found))
+				return found;
 			string file = Path.Combine(AssetsRoot, path);
 			string other = null;
 			if(Directory.Exists(Path.GetDirectoryName(file)))
@@ -72,9 +76,8 @@ namespace UnityEngine
 			else if(type == typeof(Texture))
 				type = typeof(Texture2D);
 			string key = type.Name + ":" + path;
-			Object found;
 			if(loaded.TryGetValue(key, out found))
-				return found;
+				return loaded[asked] = found;
 			if(type == typeof(GameObject))
 				found = Loader.LoadPrefab(file + ".txt");
 			else if(type == typeof(Texture2D))
@@ -87,7 +90,7 @@ namespace UnityEngine
 				found = (Object)Activator.CreateInstance(type, true);
 			found.name = Path.GetFileName(path);
 			loaded[key] = found;
-			return found;
+			return loaded[asked] = found;
 		}
 	}
 }
