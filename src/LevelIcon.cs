@@ -36,19 +36,16 @@ public class LevelIcon : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens Level Info as the automatic opening of Level Select does, and stops that from opening
-	/// it a second time.
+	/// Opens Level Info over Level Select (OpenSecondaryMenu hides the icons), and stops Level
+	/// Select's automatic opening from opening it a second time. Only an enabled collider takes
+	/// the click.
 	/// </summary>
 	void OnClick()
 	{
-		if(!GetComponent<BoxCollider>().enabled)
-			return;
-
 		GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>().levelNumber = int.Parse(transform.FindChild("Level Number").GetComponent<UILabel>().text);
 		Menu_LevelSelect.autoOpenInfo = false;
 
 		MenuManager menuManager = GameObject.FindGameObjectWithTag("MenuManager").GetComponent<MenuManager>();
 		menuManager.OpenSecondaryMenu("Level Info");
-		menuManager.currentMenu.GetComponent<Menu_LevelSelect>().HideIcons();
 	}
 }
