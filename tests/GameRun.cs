@@ -34,6 +34,19 @@ public class GameRun : IDisposable
 		return output;
 	}
 
+	// One move that lines up three golds in the bottom row: golds at (0,0), (1,0) and (2,1), and (2,1) swiped down.
+	public void LineUpGold()
+	{
+		GridController grid = Get<GridController>("GameCamera");
+		foreach(int[] cell in new[] { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 2, 1 } })
+		{
+			Tile tile = grid._tiles[cell[0], cell[1]].GetComponent<Tile>();
+			tile.tileType = Tile.TileType.Gold;
+			tile.SetSprite();
+		}
+		Run("swipe 2 1 2 0");
+	}
+
 	public T Get<T>(string tag) where T : Component
 	{
 		return GameObject.FindWithTag(tag).GetComponent<T>();

@@ -25,14 +25,8 @@ public class OrientationTests
 		{
 			game.Get<PlayerData>("GameManager").levelProgress = 2;
 			game.Run("wait 2", "click Play", "wait 3", "click Level 1", "wait 1", Play, "wait 3");
-			GridController grid = game.Get<GridController>("GameCamera");
-			foreach(int[] cell in new[] { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 2, 1 } })
-			{
-				Tile tile = grid._tiles[cell[0], cell[1]].GetComponent<Tile>();
-				tile.tileType = Tile.TileType.Gold;
-				tile.SetSprite();
-			}
-			game.Run("swipe 2 1 2 0", "wait 4");
+			game.LineUpGold();
+			game.Run("wait 4");
 			string board = game.Run("board");
 			string score = Label("UI SP Portrait/Score/Amount");
 			Assert.NotEqual("0", score);

@@ -26,14 +26,8 @@ public class StatsTests
 	// The level's one move: three golds in the bottom row; then the level ends.
 	static void MatchGold(GameRun game)
 	{
-		GridController grid = game.Get<GridController>("GameCamera");
-		foreach(int[] cell in new[] { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 2, 1 } })
-		{
-			Tile tile = grid._tiles[cell[0], cell[1]].GetComponent<Tile>();
-			tile.tileType = Tile.TileType.Gold;
-			tile.SetSprite();
-		}
-		game.Run("swipe 2 1 2 0", "wait 12");
+		game.LineUpGold();
+		game.Run("wait 12");
 	}
 
 	// What the commands print (the stand-ins of the services log what they are asked to show).
