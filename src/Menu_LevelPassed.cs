@@ -227,6 +227,7 @@ public class Menu_LevelPassed : MonoBehaviour
 			// Parse before the object is destroyed and multiplayer is cleared.
 			gameManager.gameObject.GetComponent<MyParse>().DeclineChallenge(int.Parse(GameManager.challengerInfo.name.Replace("Challenge_", string.Empty)));
 			Destroy(GameManager.challengerInfo);
+			gameManager.levelNumber = gameManager.mpLevelNumber;
 			gameManager.isMultiplayer = false;
 		}
 	}

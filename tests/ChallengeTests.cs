@@ -394,6 +394,9 @@ public class ChallengeTests
 			game.Run("click Level Passed/Dropdown Selections/Grid/Continue", "wait 1");
 			Assert.False(Challenges(Ada).TryGetValue("Challenge_0", out ParseFile done));
 			Assert.False(game.Get<GameManager>("GameManager").isMultiplayer);
+			// Level Select opens the level after the challenge's, as after a single-player win.
+			game.Run("wait 6");
+			Assert.Equal("LEVEL 5", Host.Find("Level Info/Dropdown Selections/Grid/Title").GetComponent<UILabel>().text);
 		}
 	}
 
