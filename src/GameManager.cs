@@ -538,6 +538,7 @@ public class GameManager : MonoBehaviour
 							sc.bestScore = currentScore; // creates best score tracking of level type ((e.g. best moves level)) 
 						
 						playerData.highscore[mpLevelNumber] = currentScore;
+						sc.totalStars += tempStarRating - playerData.starRating[mpLevelNumber];
 						playerData.starRating[mpLevelNumber] = tempStarRating;
 						
 						newHighscore = true;
@@ -574,6 +575,7 @@ public class GameManager : MonoBehaviour
 							sc.bestScore = currentScore; // creates best score tracking of level type ((e.g. best moves level)) 
 
 						playerData.highscore[levelNumber] = currentScore;
+						sc.totalStars += tempStarRating - playerData.starRating[levelNumber];
 						playerData.starRating[levelNumber] = tempStarRating;
 						
 						newHighscore = true;

@@ -273,7 +273,7 @@ public class GridController : MonoBehaviour {
 		statController.timeLeft = 0;
 		statController.movesLeftMP = 0;
 		statController.timeLeftMP = 0;
-		statController.singleGameBoostsUsed = 1;
+		statController.singleGameBoostsUsed = 0;
 		statController.ResetStartVariables();
 	}
 	
@@ -4122,7 +4122,7 @@ public class GridController : MonoBehaviour {
 	
 	//Use a Boost!
 	public void UseBoost(string boostName, int x, int y){
-		statController.singleGameBoostsUsed = 0;
+		statController.singleGameBoostsUsed = 1;
 		timerStarted = false;
 		showHint = false;
 		canInput = false;

@@ -193,6 +193,7 @@ public class Menu_ChallengeFriend : MonoBehaviour {
 		// have been centred first.
 		myFacebook.challengeFriendsID = friendSelected.transform.FindChild("FacebookID").GetChild(0).name;
 		myFacebook.ChallengeFriend();
+		myFacebook.GetComponent<StatController>().challengesSent++;
 
 		GameAnalytics.NewDesignEvent("ChallengesSent:Level" + GameObject.FindWithTag("GameManager").GetComponent<GameManager>().levelNumber, 1f); 
 	}

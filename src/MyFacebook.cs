@@ -284,6 +284,7 @@ public class MyFacebook : MonoBehaviour
 	public void PostToWall()
 	{
 		FacebookDelegate callback = PostToWallCallBack;
+		GetComponent<StatController>().timesBragged++;
 
 		// Expects challengerInfo to have a FacebookID child whose first child's name is the target
 		// ID, and a Name child with a UILabel.

@@ -386,7 +386,9 @@ public class ChallengeTests
 			Assert.Contains("Name \"Ben Digger\"", game.Run("show Level Passed/Dropdown Selections/Grid/MP/Challenge"));
 			Assert.Contains("Challenge\n        Label \"BRAG\"", passed);
 
-			game.Run("click Level Passed/Dropdown Selections/Grid/Challenge");
+			GooglePlayManager.records.Clear();
+			game.Run("click Level Passed/Dropdown Selections/Grid/Challenge", "send GameManager SubmitAchievements");
+			Assert.Contains("unlock ACHIEVEMENT_ID_49", GooglePlayManager.records);
 			string feed = File.ReadAllText(Path.Combine(ServiceFolder.Path, "facebook", "feeds.jsonl"));
 			Assert.Contains("\"from\":\"10001\",\"to\":\"10002\"", feed);
 			Assert.Contains("Ada Miner just beat Ben Digger's Challenge", feed);

@@ -10,15 +10,18 @@ using Xunit;
 public class StatsTests
 {
 	// Opens Level 1 from the main menu, as Level Info's Play does, with that progress, limit and target score, and
-	// closes the tutorial that the first level opens.
-	static void StartLevel(GameRun game, int progress, LevelData.LimitType limitType, int limit, int targetScore)
+	// closes the tutorial that the first level opens; the boosts named are taken into it.
+	static void StartLevel(GameRun game, int progress, LevelData.LimitType limitType, int limit, int targetScore, params string[] boosts)
 	{
 		game.Get<PlayerData>("GameManager").levelProgress = progress;
 		LevelData level = Resources.Load<GameObject>("Levels/Level1").GetComponent<LevelData>();
 		level.limitType = limitType;
 		level.limit = limit;
 		level.targetLimit = targetScore;
-		game.Run("wait 2", "click Play", "wait 3", "click Level 1", "wait 1", "click Level Info/Dropdown Selections/Grid/Play", "wait 3");
+		game.Run("wait 2", "click Play", "wait 3", "click Level 1", "wait 1");
+		foreach(string boost in boosts)
+			game.Run("click Tabs/Boosts/Button", "click Boost Screen/Scroll View/Grid/" + boost);
+		game.Run("click Level Info/Dropdown Selections/Grid/Play", "wait 3");
 		if(Host.Find("Tutorial/Close") != null)
 			game.Run("click Tutorial/Close", "wait 2");
 	}
@@ -96,6 +99,34 @@ public class StatsTests
 	}
 
 	[Fact]
+	public void StarsGainedOverTheLevelsRatingAreCountedAndOnlyALevelWithoutABoostUnlocksItsAchievement()
+	{
+		using(GameRun game = new GameRun().Start())
+		{
+			GooglePlayManager.records.Clear();
+			PlayerData playerData = game.Get<PlayerData>("GameManager");
+			playerData.highscore[1] = 1;
+			playerData.starRating[1] = 1;
+			LevelData level = Resources.Load<GameObject>("Levels/Level1").GetComponent<LevelData>();
+			level.starOne = 1;
+			level.starTwo = 2;
+			level.starThree = 1000000;
+			StartLevel(game, 1, LevelData.LimitType.Moves, 1, 1);
+			MatchGold(game);
+			Assert.Equal(1, game.Get<StatController>("GameManager").totalStars);
+			Assert.Contains("unlock ACHIEVEMENT_ID_44", GooglePlayManager.records);
+
+			game.Restart();
+			GooglePlayManager.records.Clear();
+			StartLevel(game, 1, LevelData.LimitType.Moves, 1, 1, "tnt");
+			// The boost's blast alone wins the level.
+			game.Run("click Slot 0", "tap 4 4", "wait 20");
+			Assert.Equal("Level Passed", game.Get<MenuManager>("MenuManager").currentMenu.name);
+			Assert.DoesNotContain("unlock ACHIEVEMENT_ID_44", GooglePlayManager.records);
+		}
+	}
+
+	[Fact]
 	public void NothingIsSentWhileNotConnectedAndTheMenuButtonsConnectBeforeShowing()
 	{
 		using(GameRun game = new GameRun().Start())
@@ -162,7 +193,7 @@ public class StatsTests
 	}
 
 	[Fact]
-	public void TheSignInAWonLevelAndASentChallengeReachAnalytics()
+	public void TheSignInAWonLevelAndASentChallengeReachAnalyticsAndTheSentChallengeUnlocksItsAchievement()
 	{
 		using(GameRun game = new GameRun().Start())
 		{
@@ -177,6 +208,9 @@ public class StatsTests
 
 			game.Run("click Level Passed/Dropdown Selections/Grid/Challenge", "wait 7", "click Challenge Friend/Dropdown Selections/Container/Send", "wait 1");
 			Assert.Equal(new[] { "design ChallengesSent:Level1 1" }, GameAnalytics.events.GetRange(2, GameAnalytics.events.Count - 2));
+			// As the next level's end does.
+			game.Run("send GameManager SubmitAchievements");
+			Assert.Contains("unlock ACHIEVEMENT_ID_41", GooglePlayManager.records);
 		}
 	}
 
