@@ -105,29 +105,25 @@ public class ChallengeTests
 		}
 	}
 
-	// Starts level 1 from the main menu.
-	static void StartLevel(GameRun game)
-	{
-		game.Run("click Play", "wait 3", "click Level 1", "wait 1", "click Level Info/Dropdown Selections/Grid/Play", "wait 3");
-	}
-
 	[Fact]
-	public void SaveLocalWritesTheRecordedGameAndLoadLocalReadsItBackInALaterRun()
+	public void TheLevelScenesSaveButtonWritesTheRecordedGameAndItsLoadButtonReplaysItInALaterRun()
 	{
-		using(GameRun game = new GameRun().Start())
+		using(GameRun game = new GameRun().Start("Level"))
 		{
 			game.Run("wait 1");
-			StartLevel(game);
+			MakeAMatch(game);
+			game.Run("wait 3");
 			List<int> recorded = new List<int>(game.Get<ActionController>("GameCamera").myActions);
 			// The board as the level starts, a record a cell.
 			Assert.Equal(106, recorded[0]);
-			game.Run("send Game Camera SaveLocal");
+			game.Run("click Save Local");
 
-			Again(game);
+			game.Restart("Level");
 			// A new process starts with no game in memory.
 			SaveFile.savedGame = new Game();
-			game.Run("send Game Camera LoadLocal");
+			game.Run("click Load Local", "wait 10");
 			Assert.Equal(recorded, game.Get<ActionController>("GameCamera").actions);
+			Assert.Equal(recorded[recorded.LastIndexOf(110) + 1].ToString(), Host.Find("Replay Grid/mpScore").GetComponent<TextMesh>().text);
 		}
 	}
 
