@@ -284,7 +284,6 @@ public class MyFacebook : MonoBehaviour
 	public void PostToWall()
 	{
 		FacebookDelegate callback = PostToWallCallBack;
-		GetComponent<StatController>().timesBragged++;
 
 		// Expects challengerInfo to have a FacebookID child whose first child's name is the target
 		// ID, and a Name child with a UILabel.
@@ -292,6 +291,7 @@ public class MyFacebook : MonoBehaviour
 		        "I just beat your Challenge!", playerName + " just beat " + 
 		        GameManager.challengerInfo.transform.FindChild("Name").GetComponent<UILabel>().text + "'s Challenge", 
 		        string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, null, callback);
+		GetComponent<StatController>().timesBragged++;
 	}
 
 	private void PostToWallCallBack(FBResult result)
