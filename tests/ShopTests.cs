@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -217,11 +218,14 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void NoAdsFromTheOptionsNeedsPaymentThenTurnsAdsOffAndIsRestoredAfterAReinstall()
+	public void NoAdsFromTheOptionsNeedsPaymentThenTurnsAdsOffAndIsRestoredWithinTheRun()
 	{
-		using(GameRun game = new GameRun().Start())
+		using(GameRun game = new GameRun())
 		{
-			game.Run("wait 2", "click Options Button", "click Grid/No Ads", "wait 1");
+			// A purchase written by hand into the services folder is no purchase.
+			Directory.CreateDirectory(Path.Combine(ServiceFolder.Path, "billing"));
+			File.WriteAllText(Path.Combine(ServiceFolder.Path, "billing", "purchases.json"), "[{\"SKU\":\"com.miner.miner.noads\"}]");
+			game.Start().Run("wait 2", "click Options Button", "click Grid/No Ads", "wait 1");
 			Assert.True(game.Get<PlayerData>("GameManager").showAds);
 			Assert.NotNull(Host.Find("Options/Grid/No Ads"));
 
@@ -232,11 +236,9 @@ public class ShopTests
 			Assert.Equal("false", PlayerPrefs.GetString("showAds"));
 			Assert.Equal(560f, game.Get<Menu_Options>("Options").showPosY);
 
-			// A new install keeps the store's purchase: asking again, unpaid, restores it.
-			Application.persistentDataPath = System.IO.Path.Combine(game.folder, "data2");
-			game.Start().Run("wait 2", "click Options Button");
-			Assert.True(game.Get<PlayerData>("GameManager").showAds);
-			game.Run("click Grid/No Ads", "wait 1");
+			// The store keeps the purchase for the run: with the saved flag lost, asking again, unpaid, restores it.
+			game.Get<PlayerData>("GameManager").showAds = true;
+			game.Run("send Options ToggleShowAdsOption", "click Grid/No Ads", "wait 1");
 			Assert.False(game.Get<PlayerData>("GameManager").showAds);
 
 			// The shop's no ads pack is then not for sale.

@@ -128,6 +128,9 @@ public class TutorialTests
 			Assert.Equal("Targets", Centred().name);
 			Assert.Equal(0f, Time.timeScale);
 			Assert.Equal(0, Menu_Tutorial.centerChild);
+			// A page clicked is centred.
+			game.Run("click Tutorial/Dropdown Selections/Grid/Boosts");
+			Assert.Contains("Grid centred on Boosts", game.Run("show Tutorial"));
 			game.Run("click Tutorial/Close", "wait 2");
 			Assert.Equal(1f, Time.timeScale);
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the Android Native plugin's AndroidInAppPurchaseManager (Google Play billing is absent): products from catalogue.json, purchases answered on the next frame, unpaid unless a test pays.
+// Stand-in for the Android Native plugin's AndroidInAppPurchaseManager (Google Play billing is absent): products from catalogue.json, purchases answered on the next frame, unpaid unless a test pays, and kept in the run's inventory only.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 	public static event Action<BillingResult> ActionProductConsumed;
 	public static event Action<BillingResult> ActionRetrieveProducsFinished;
 
-	private static readonly JsonSerializerOptions jsonOptions = new JsonSerializerOptions {IncludeFields = true, WriteIndented = true};
+	private static readonly JsonSerializerOptions jsonOptions = new JsonSerializerOptions {IncludeFields = true};
 	private static bool nextPurchasePaid;
 
 	private readonly List<string> skus = new List<string>();
@@ -25,11 +25,6 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 	public static void MarkNextPurchasePaid()
 	{
 		nextPurchasePaid = true;
-	}
-
-	private static string PurchasesFile
-	{
-		get { return Path.Combine(ServiceFolder.Folder("billing"), "purchases.json"); }
 	}
 
 	public void loadStore()
@@ -47,7 +42,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 		}
 	}
 
-	// Lists the added products found in the catalogue, and the purchases recorded in the services folder.
+	// Lists the added products found in the catalogue.
 	public void retrieveProducDetails()
 	{
 		List<AndroidProduct> catalogue = JsonSerializer.Deserialize<List<AndroidProduct>>(File.ReadAllText(ServiceFolder.Shipped("AndroidNative/catalogue.json")), jsonOptions);
@@ -58,10 +53,6 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 			{
 				inventory.products.Add(product);
 			}
-		}
-		if (File.Exists(PurchasesFile))
-		{
-			inventory.purchases = JsonSerializer.Deserialize<List<AndroidPurchase>>(File.ReadAllText(PurchasesFile), jsonOptions);
 		}
 		IsInventoryLoaded = true;
 		Debug.Log("Billing: " + inventory.products.Count + " products listed");
@@ -87,7 +78,6 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 		bought.originalJson = JsonSerializer.Serialize(order);
 		bought.signature = "unsigned";
 		inventory.purchases.Add(bought);
-		SavePurchases();
 		Debug.Log("Billing: purchase of " + SKU + " paid");
 		AnswerLater(new BillingResult(BillingResult.OK, "Purchase successful.", bought));
 	}
@@ -119,14 +109,8 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 			return;
 		}
 		inventory.purchases.Remove(owned);
-		SavePurchases();
 		Debug.Log("Billing: consumed " + SKU);
 		Raise(ActionProductConsumed, new BillingResult(BillingResult.OK, "Consumed.", owned));
-	}
-
-	private void SavePurchases()
-	{
-		File.WriteAllText(PurchasesFile, JsonSerializer.Serialize(inventory.purchases, jsonOptions));
 	}
 
 	private static void Raise(Action<BillingResult> action, BillingResult result)

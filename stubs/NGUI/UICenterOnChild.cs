@@ -20,6 +20,8 @@ public class UICenterOnChild : MonoBehaviour
 			CenterOn(centeredObject.transform);
 	}
 
+	internal override string ShowText() { return centeredObject == null ? null : "centred on " + centeredObject.name; }
+
 	public void CenterOn(Transform target)
 	{
 		centeredObject = target.gameObject;

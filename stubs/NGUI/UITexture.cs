@@ -7,4 +7,6 @@ using UnityEngine;
 public class UITexture : UIBasicSprite
 {
 	public Texture mainTexture;
+
+	internal override string ShowText() { return alpha == 0f ? "(hidden)" : mainTexture == null ? null : mainTexture.name; }
 }

@@ -54,7 +54,7 @@ namespace UnityEngine
 				BoxCollider box = target.GetComponent<BoxCollider>();
 				if(box != null && !box.enabled)
 					return rest + " does not take clicks\n";
-				target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+				Deliver(target, "OnClick", null, SendMessageOptions.DontRequireReceiver);
 				Engine.DestroyDue();
 				Frames(1);
 				return "";
@@ -105,12 +105,25 @@ namespace UnityEngine
 				GameObject go = Find(path);
 				if(go == null)
 					continue;
-				go.SendMessage(parts[parts.Length - 1 - argCount], argCount == 1 ? parts[parts.Length - 1] : null);
+				Deliver(go, parts[parts.Length - 1 - argCount], argCount == 1 ? parts[parts.Length - 1] : null, SendMessageOptions.RequireReceiver);
 				Engine.DestroyDue();
 				Frames(1);
 				return "";
 			}
 			return "no active object for " + string.Join(" ", parts) + "\n";
+		}
+
+		// Sends the message with the guard that the engine puts around every script call.
+		private static void Deliver(GameObject go, string methodName, object value, SendMessageOptions options)
+		{
+			try
+			{
+				go.SendMessage(methodName, value, options);
+			}
+			catch(Exception e)
+			{
+				Engine.Report(e);
+			}
 		}
 
 		private static Vector3 Cell(string x, string y)
