@@ -194,6 +194,7 @@ public class Menu_ChallengeFriend : MonoBehaviour {
 		myFacebook.challengeFriendsID = friendSelected.transform.FindChild("FacebookID").GetChild(0).name;
 		myFacebook.ChallengeFriend();
 		myFacebook.GetComponent<StatController>().challengesSent++;
+		myFacebook.GetComponent<StatController>().SaveStats();
 
 		GameAnalytics.NewDesignEvent("ChallengesSent:Level" + GameObject.FindWithTag("GameManager").GetComponent<GameManager>().levelNumber, 1f); 
 	}

@@ -292,6 +292,7 @@ public class MyFacebook : MonoBehaviour
 		        GameManager.challengerInfo.transform.FindChild("Name").GetComponent<UILabel>().text + "'s Challenge", 
 		        string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, null, callback);
 		GetComponent<StatController>().timesBragged++;
+		GetComponent<StatController>().SaveStats();
 	}
 
 	private void PostToWallCallBack(FBResult result)

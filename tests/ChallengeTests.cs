@@ -385,6 +385,7 @@ public class ChallengeTests
 			GooglePlayManager.records.Clear();
 			game.Run("click Level Passed/Dropdown Selections/Grid/Challenge", "send GameManager SubmitAchievements");
 			Assert.Contains("unlock ACHIEVEMENT_ID_49", GooglePlayManager.records);
+			Assert.Equal(1, PlayerPrefs.GetInt("timesBragged"));
 			string feed = File.ReadAllText(Path.Combine(ServiceFolder.Path, "facebook", "feeds.jsonl"));
 			Assert.Contains("\"from\":\"10001\",\"to\":\"10002\"", feed);
 			Assert.Contains("Ada Miner just beat Ben Digger's Challenge", feed);

@@ -208,6 +208,8 @@ public class StatsTests
 
 			game.Run("click Level Passed/Dropdown Selections/Grid/Challenge", "wait 7", "click Challenge Friend/Dropdown Selections/Container/Send", "wait 1");
 			Assert.Equal(new[] { "design ChallengesSent:Level1 1" }, GameAnalytics.events.GetRange(2, GameAnalytics.events.Count - 2));
+			// Kept at once, without another level's end.
+			Assert.Equal(1, PlayerPrefs.GetInt("challengesSent"));
 			// As the next level's end does.
 			game.Run("send GameManager SubmitAchievements");
 			Assert.Contains("unlock ACHIEVEMENT_ID_41", GooglePlayManager.records);
