@@ -418,6 +418,10 @@ public class Menu_Marketplace : MonoBehaviour
 						break;
 					}
 				}
+
+				// Set as soon as the daily lives pack is added, so a tab switch while the store loads
+				// cannot add it again; a failed store load also counts as loaded.
+				alreadyLoadedLives = true;
 			}
 
 			while (!myIap.IsStoreLoaded())
@@ -459,15 +463,12 @@ public class Menu_Marketplace : MonoBehaviour
 
 				yield return null;
 
-				centerOnChildLives.CenterOn(screenLives.transform.GetChild(1));
+				// The infinite pack at index 1 is hidden, so the first visible pack is at index 2.
+				centerOnChildLives.CenterOn(screenLives.transform.GetChild(2));
 
 				loadingScreen.SetActive(false);
 				screenLives.SetActive(true);
 			}
-
-			// Set after both paths, so a failed store load still counts as loaded; the daily lives
-			// pack is then not rebuilt on later visits.
-			alreadyLoadedLives = true;
 		}
 	}
 
@@ -706,11 +707,10 @@ public class Menu_Marketplace : MonoBehaviour
 
 			if (itemSelected.name == "sluice")
 			{
-				// A sluice purchase adds to the multi boost count and logs a multi boost event.
-				playerData.boostMulti += 1;
+				playerData.boostSluice += 1;
 				playerData.coins -= int.Parse(itemSelected.transform.FindChild("Cost").GetChild(0).GetComponent<UILabel>().text.Replace(" COINS", string.Empty));
 
-				GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSink, "Coins", int.Parse(itemSelected.transform.FindChild("Cost").GetChild(0).GetComponent<UILabel>().text.Replace(" COINS", string.Empty)), "boostPurchase", "Multi Boost Purchased");
+				GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSink, "Coins", int.Parse(itemSelected.transform.FindChild("Cost").GetChild(0).GetComponent<UILabel>().text.Replace(" COINS", string.Empty)), "boostPurchase", "Sluice Boost Purchased");
 			}
 
 			if (itemSelected.name == "multi")
@@ -949,7 +949,10 @@ public class Menu_Marketplace : MonoBehaviour
 	{
 		int _dailyToUse;
 
-		string lastDayPlayed = UnityEngine.PlayerPrefs.GetString("lastDayPlayed_Marketplace", "Never");
+		// Lives and coins keep their own day stamps, so drawing one category's deal does not mark
+		// the day as drawn for the others.
+		string dayKey = "lastDayPlayed_Marketplace" + (rewardType == LocalDailyPacks.RewardType.Lives || rewardType == LocalDailyPacks.RewardType.Coins ? "_" + rewardType : string.Empty);
+		string lastDayPlayed = UnityEngine.PlayerPrefs.GetString(dayKey, "Never");
 
 		Debug.Log(lastDayPlayed);
 
@@ -1068,7 +1071,7 @@ public class Menu_Marketplace : MonoBehaviour
 			}
 		}
 
-		UnityEngine.PlayerPrefs.SetString("lastDayPlayed_Marketplace", System.DateTime.Today.ToString());
+		UnityEngine.PlayerPrefs.SetString(dayKey, System.DateTime.Today.ToString());
 
 		return _dailyToUse;
 	}

@@ -56,9 +56,9 @@ public class ShopTests
 			game.Run("click Boost Packs/multi");
 			Assert.False(CanBuy());
 
-			// Lives: the store's infinite pack is centred first; a single life is not sold with five lives.
+			// Lives: the store's infinite pack is centred first, then the day's drawn deal; a single life is not sold with five lives.
 			game.Run("click Tabs/Lives/Button", "wait 1");
-			Assert.Equal(new[] { "Header", "Pack Infinite", "Lives1 Daily Deal", "Pack 1", "Pack 2", "Footer" }, Packs("Life Packs"));
+			Assert.Equal(new[] { "Header", "Pack Infinite", "Lives2 Daily Deal", "Pack 1", "Pack 2", "Footer" }, Packs("Life Packs"));
 			Assert.Equal("PURCHASE / RESTORE", Text("Purchase/Label"));
 			Assert.True(CanBuy());
 			game.Run("click Life Packs/Pack 1");
@@ -138,6 +138,37 @@ public class ShopTests
 			game.Run("click Marketplace/Close", "wait 3", "click Grid/Marketplace", "wait 3");
 			Assert.Equal(deal, Packs("Boost Packs")[1]);
 			Assert.Single(Packs("Boost Packs"), n => n.EndsWith("Daily Deal"));
+		}
+	}
+
+	[Fact]
+	public void OnANewDayTheLivesTabDrawsItsOwnDealAfterTheBoostsTab()
+	{
+		using(GameRun game = new GameRun())
+		{
+			// Yesterday's shop visit left its day and its lives deal, the single life.
+			PlayerPrefs.Reload();
+			PlayerPrefs.SetString("lastDayPlayed_Marketplace", DateTime.Today.AddDays(-1).ToString());
+			PlayerPrefs.SetString("lastDayPlayed_Marketplace_Lives", DateTime.Today.AddDays(-1).ToString());
+			PlayerPrefs.SetString("dailyDealToUse_Lives", "105");
+			PlayerPrefs.Save();
+			game.Start().Run("wait 2", "click Options Button", "click Grid/Marketplace", "wait 3", "click Tabs/Lives/Button", "wait 1");
+			// The boosts tab opened first; the lives tab still draws today's deal, with the seed the five lives.
+			Assert.Equal("Lives2 Daily Deal", Packs("Life Packs")[2]);
+		}
+	}
+
+	[Fact]
+	public void LeavingTheLivesTabBeforeItShowsAddsItsDailyDealOnce()
+	{
+		using(GameRun game = OpenShop(20, 5))
+		{
+			// Lives, then Boosts, pressed before the lives tab shows, as while it waits for the store.
+			Menu_Marketplace shop = Host.Find("Marketplace").GetComponent<Menu_Marketplace>();
+			shop.TabClick(Host.Find("Tabs/Lives"));
+			shop.TabClick(Host.Find("Tabs/Boosts"));
+			game.Run("wait 1", "click Tabs/Lives/Button", "wait 1");
+			Assert.Single(Packs("Life Packs"), n => n.EndsWith("Daily Deal"));
 		}
 	}
 
