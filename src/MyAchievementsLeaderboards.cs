@@ -30,6 +30,11 @@ public class MyAchievementsLeaderboards : MonoBehaviour
 		StartCoroutine("SomeDelay");	//Wait a second to ensure the GooglePlayConnection module has initialized before making a connection
 	}
 
+	private void OnDestroy()
+	{
+		GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
+	}
+
 	private IEnumerator SomeDelay()	//Gentle delay to allow GooglePlayConnection module to initialize before trying to Connect()
 	{
 		yield return new WaitForSeconds(1f);
@@ -142,9 +147,9 @@ public class MyAchievementsLeaderboards : MonoBehaviour
 			SA_Singleton<GooglePlayManager>.instance.incrementAchievementById("ACHIEVEMENT_ID_25", statController.totalCoalClear-statController.totalCoalClear_start);//total coal
 			SA_Singleton<GooglePlayManager>.instance.incrementAchievementById("ACHIEVEMENT_ID_26", statController.totalDirtClear-statController.totalDirtClear_start);//total dirt
 			SA_Singleton<GooglePlayManager>.instance.incrementAchievementById("ACHIEVEMENT_ID_27", statController.totalFromTruck-statController.totalFromTruck_start);//500bonus
-			// Both star achievements check totalStars but use different thresholds and steps: 50
+			// Both star achievements check totalStars but use different thresholds and steps: 200
 			// stars adds 200, and 600 stars adds 50.
-			if (statController.totalStars >= 50)
+			if (statController.totalStars >= 200)
 				SA_Singleton<GooglePlayManager>.instance.incrementAchievementById("ACHIEVEMENT_ID_28", 200);	//earned 200 stars MAX
 			if (statController.totalStars >= 600)
 				SA_Singleton<GooglePlayManager>.instance.incrementAchievementById("ACHIEVEMENT_ID_29", 50);	//earned 600 stars MAX
@@ -178,7 +183,7 @@ public class MyAchievementsLeaderboards : MonoBehaviour
 				SA_Singleton<GooglePlayManager>.instance.incrementAchievementById("ACHIEVEMENT_ID_42", 5);	//5 Challenge WINS
 			if (statController.challengesFailed >= 1)
 				SA_Singleton<GooglePlayManager>.instance.UnlockAchievementById("ACHIEVEMENT_ID_43");
-			if (statController.singleGameBoostsUsed == 0)
+			if (statController.singleGameBoostsUsed == 0 && statController.challengesPassed > statController.challengesPassed_start)
 				SA_Singleton<GooglePlayManager>.instance.UnlockAchievementById("ACHIEVEMENT_ID_44");			//Win 1 Challenge WITHOUT USING BOOSTS
 			if (statController.movesLeftMP >= 10)
 				SA_Singleton<GooglePlayManager>.instance.UnlockAchievementById("ACHIEVEMENT_ID_45");			//10 moves left during a challenge

@@ -99,11 +99,12 @@ public class StatsTests
 	}
 
 	[Fact]
-	public void StarsGainedOverTheLevelsRatingAreCountedAndOnlyALevelWithoutABoostUnlocksItsAchievement()
+	public void StarsGainedOverTheLevelsRatingAreCountedAndALevelWonOutsideAChallengeWithFiftyStarsUnlocksNeitherTheNoBoostNorThe200StarAchievement()
 	{
 		using(GameRun game = new GameRun().Start())
 		{
 			GooglePlayManager.records.Clear();
+			game.Get<StatController>("GameManager").totalStars = 49;
 			PlayerData playerData = game.Get<PlayerData>("GameManager");
 			playerData.highscore[1] = 1;
 			playerData.starRating[1] = 1;
@@ -113,15 +114,9 @@ public class StatsTests
 			level.starThree = 1000000;
 			StartLevel(game, 1, LevelData.LimitType.Moves, 1, 1);
 			MatchGold(game);
-			Assert.Equal(1, game.Get<StatController>("GameManager").totalStars);
-			Assert.Contains("unlock ACHIEVEMENT_ID_44", GooglePlayManager.records);
-
-			game.Restart();
-			GooglePlayManager.records.Clear();
-			StartLevel(game, 1, LevelData.LimitType.Moves, 1, 1, "tnt");
-			// The boost's blast alone wins the level.
-			game.Run("click Slot 0", "tap 4 4", "wait 20");
-			Assert.Equal("Level Passed", game.Get<MenuManager>("MenuManager").currentMenu.name);
+			Assert.Equal(50, game.Get<StatController>("GameManager").totalStars);
+			Assert.DoesNotContain(GooglePlayManager.records, r => r.StartsWith("increment ACHIEVEMENT_ID_28 "));
+			// The no-boost achievement is for a challenge won (see ChallengeTests).
 			Assert.DoesNotContain("unlock ACHIEVEMENT_ID_44", GooglePlayManager.records);
 		}
 	}
