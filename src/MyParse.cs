@@ -48,9 +48,11 @@ public class MyParse : MonoBehaviour
 	public IEnumerator ParseQueryCoroutine (Task<ParseObject> task, System.Action<ParseObject> action)
 	{
 		while (!task.IsCompleted) yield return null;
-		if (task.IsFaulted || task.IsCanceled) {
+		if (task.IsFaulted && task.Exception.InnerException is ParseException && ((ParseException)task.Exception.InnerException).Code == ParseException.ErrorCode.ObjectNotFound) {
 			Debug.Log ("****NO FACEBOOK ID ON PARSE CHALLENGES... STORING NEW USERS INFORMATION****"); 
 			action (null);
+		} else if (task.IsFaulted || task.IsCanceled) {
+			Debug.Log ("****PARSE QUERY FAILED****");
 		} else {
 			action (task.Result);
 		}
@@ -162,7 +164,7 @@ public class MyParse : MonoBehaviour
 					parseObject ["ChallengeData_" + challengeSlot] = fileRef;
 					parseObject ["Challenge_" + challengeSlot] = fileRef2;
 					var saveTask = parseObject.SaveAsync ();
-					Debug.Log ("****CHALLENGE SAVED ON FRIENDS PARSE ACCOUNT****");
+					saveTask.ContinueWith (t => Debug.Log (t.IsFaulted ? "****COULD NOT SAVE CHALLENGE ON FRIENDS PARSE ACCOUNT****" : "****CHALLENGE SAVED ON FRIENDS PARSE ACCOUNT****"));
 				} else {
 					Debug.Log ("****ALL SAVE SLOTS OCCUPIED!... CANNOT SAVE THIS CHALLENGE****");
 				}
@@ -181,7 +183,7 @@ public class MyParse : MonoBehaviour
 					parseObject.Remove ("Challenge_" + slotNumber);
 					parseObject.Remove ("ChallengeData_" + slotNumber);
 					Task saveTask = parseObject.SaveAsync ();
-					Debug.Log ("****CHALLENGE DELETED****");
+					saveTask.ContinueWith (t => Debug.Log (t.IsFaulted ? "****COULD NOT DELETE CHALLENGE****" : "****CHALLENGE DELETED****"));
 				}
 			}));
 		} else {
@@ -217,12 +219,20 @@ public class MyParse : MonoBehaviour
 				WWW request = new WWW (tempParseFile.Url.ToString ());
 				while (!request.isDone)
 					yield return null;
+				if (request.error != null) {
+					Debug.Log ("****COULD NOT DOWNLOAD CHALLENGE DATA IN SLOT " + i + "****");
+					continue;
+				}
 				BinaryFormatter binaryFormatter = new BinaryFormatter ();
 				binaryFormatter.Binder = new ChallengeBinder ();
 				byte[] bytefile = request.bytes;
 				MemoryStream mStream = new MemoryStream (bytefile);
-				GameData tempDataGame = binaryFormatter.Deserialize (mStream) as GameData;
-				challengeData.Add ("ChallengeData_" + i, tempDataGame);
+				try {
+					GameData tempDataGame = binaryFormatter.Deserialize (mStream) as GameData;
+					challengeData.Add ("ChallengeData_" + i, tempDataGame);
+				} catch (SerializationException) {
+					Debug.Log ("****CHALLENGE DATA IN SLOT " + i + " CANNOT BE READ****");
+				}
 			}
 		}
 		GameObject.Find ("Anchor - Center").transform.FindChild ("Challenges").GetComponent<Menu_Challenges> ().ChallengesRetrieved (true);

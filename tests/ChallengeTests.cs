@@ -92,6 +92,23 @@ public class ChallengeTests
 	}
 
 	[Fact]
+	public void ALoginWhoseQueryFailsForAnotherReasonThanNoMatchMakesNoSecondChallengesObject()
+	{
+		using(GameRun game = new GameRun())
+		{
+			As(game, Ben);
+			ToggleFacebook(game);
+			As(game, Ada);
+			ToggleFacebook(game);
+			// Ben's object is cut short, so that every query of the class fails.
+			string[] objects = Directory.GetFiles(Path.Combine(ServiceFolder.Path, "parse", "Challenges"));
+			File.WriteAllText(objects.Single(f => File.ReadAllText(f).Contains(Ben)), "{");
+			Again(game);
+			Assert.Single(Directory.GetFiles(Path.Combine(ServiceFolder.Path, "parse", "Challenges")), f => File.ReadAllText(f).Contains(Ada));
+		}
+	}
+
+	[Fact]
 	public void AFailedLoginTurnsTheToggleBackOffAndLeavesItClickable()
 	{
 		using(GameRun game = new GameRun())
@@ -321,6 +338,30 @@ public class ChallengeTests
 	}
 
 	[Fact]
+	public void ChallengesWhoseDataIsMissingOrCorruptAreLeftOutOfTheList()
+	{
+		using(GameRun game = new GameRun())
+		{
+			As(game, Ada);
+			ToggleFacebook(game);
+			As(game, Ben);
+			ToggleFacebook(game);
+			for(int n = 0; n < 3; n++)
+				game.Run("send Game Camera SaveGame", "send GameManager SetChallenge " + Ada);
+			Challenges(Ada).TryGetValue("ChallengeData_0", out ParseFile missing);
+			Challenges(Ada).TryGetValue("ChallengeData_1", out ParseFile corrupt);
+			File.Delete(missing.Url.LocalPath);
+			File.WriteAllText(corrupt.Url.LocalPath, "corrupt");
+			As(game, Ada);
+			game.Run("click Main Menu/Dropdown Selections/Grid/Challenges", "wait 3");
+			Assert.Null(Host.Find(List + "Loading"));
+			Assert.Contains("Challenge_2", game.Run("show " + List + "Scroll View/Grid"));
+			Assert.Null(Host.Find("Challenge_0"));
+			Assert.Null(Host.Find("Challenge_1"));
+		}
+	}
+
+	[Fact]
 	public void ReceivedChallengesAreListedDeclineRemovesOneAndAcceptWithinProgressOpensLevelInfoAsAChallenge()
 	{
 		using(GameRun game = new GameRun())
@@ -385,6 +426,7 @@ public class ChallengeTests
 			GooglePlayManager.records.Clear();
 			game.Run("click Level Passed/Dropdown Selections/Grid/Challenge", "send GameManager SubmitAchievements");
 			Assert.Contains("unlock ACHIEVEMENT_ID_49", GooglePlayManager.records);
+			Assert.Contains("unlock ACHIEVEMENT_ID_44", GooglePlayManager.records);
 			Assert.Equal(1, PlayerPrefs.GetInt("timesBragged"));
 			string feed = File.ReadAllText(Path.Combine(ServiceFolder.Path, "facebook", "feeds.jsonl"));
 			Assert.Contains("\"from\":\"10001\",\"to\":\"10002\"", feed);
@@ -396,6 +438,23 @@ public class ChallengeTests
 			// Level Select opens the level after the challenge's, as after a single-player win.
 			game.Run("wait 6");
 			Assert.Equal("LEVEL 5", Host.Find("Level Info/Dropdown Selections/Grid/Title").GetComponent<UILabel>().text);
+		}
+	}
+
+	[Fact]
+	public void AChallengeWonWithABoostDoesNotUnlockTheNoBoostAchievement()
+	{
+		using(GameRun game = new GameRun())
+		{
+			BenChallengesAda(game, 1);
+			AdaOpensHerChallenges(game);
+			GooglePlayManager.records.Clear();
+			game.Run("click " + List + "Accept", "wait 6", "click Tabs/Boosts/Button", "click Boost Screen/Scroll View/Grid/tnt");
+			game.Run("click Level Info/Dropdown Selections/Grid/Play", "wait 3");
+			// The boost's blast alone wins the challenge.
+			game.Run("click Slot 0", "tap 4 4", "wait 20");
+			Assert.Contains("Title \"CHALLENGE WON!\"", game.Run("show Level Passed"));
+			Assert.DoesNotContain("unlock ACHIEVEMENT_ID_44", GooglePlayManager.records);
 		}
 	}
 

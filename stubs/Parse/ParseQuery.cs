@@ -23,7 +23,7 @@ namespace Parse
 			return new ParseQuery<T>(className, more);
 		}
 
-		// Faults when no object matches.
+		// Faults with ObjectNotFound when no object matches.
 		public Task<T> FirstAsync()
 		{
 			try
@@ -31,7 +31,7 @@ namespace Parse
 				T found = First();
 				if (found == null)
 				{
-					return Task.FromException<T>(new InvalidOperationException("No " + className + " object matches the query"));
+					return Task.FromException<T>(new ParseException(ParseException.ErrorCode.ObjectNotFound, "No " + className + " object matches the query"));
 				}
 				return Task.FromResult(found);
 			}
