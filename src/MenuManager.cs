@@ -81,9 +81,9 @@ public class MenuManager : MonoBehaviour {
 	public IEnumerator HideMenu(Transform gears, Transform dropdown, Transform closeIcon, float dropdownPosY, bool bShowClose, bool bSwapMenu, string menu)
 	{
 		audioManager.PlaySFX(4, false, 6);
-		iTween.MoveTo(dropdown.gameObject, iTween.Hash("y", dropdownPosY,"islocal",true, "time",1f, "easetype", iTween.EaseType.easeOutExpo, "onupdatetarget", dropdown.gameObject));
+		iTween.MoveTo(dropdown.gameObject, iTween.Hash("y", dropdownPosY,"islocal",true, "time",1f, "easetype", iTween.EaseType.easeOutExpo, "onupdatetarget", dropdown.gameObject, "ignoretimescale",true));
 		if(bShowClose)
-			iTween.MoveTo(closeIcon.gameObject, iTween.Hash("y", 35, "time",1f, "islocal",true,"easetype", iTween.EaseType.easeOutExpo, "onupdatetarget", closeIcon.gameObject));
+			iTween.MoveTo(closeIcon.gameObject, iTween.Hash("y", 35, "time",1f, "islocal",true,"easetype", iTween.EaseType.easeOutExpo, "onupdatetarget", closeIcon.gameObject, "ignoretimescale",true));
 
 		foreach(Transform gear in gears)
 		{
@@ -93,8 +93,10 @@ public class MenuManager : MonoBehaviour {
 				gear.GetComponent<Menu_GearRotation>().RotateGear(false);
 		}
 		// Slightly longer than the tween time so the dropdown is fully hidden before it is
-		// removed.
-		yield return new WaitForSeconds(1.1f);
+		// removed; on real time, as the tweens, so that a paused game still closes its menu.
+		float hideEnd = Time.realtimeSinceStartup + 1.1f;
+		while(Time.realtimeSinceStartup < hideEnd)
+			yield return null;
 
 		if(bSwapMenu)
 		{
@@ -182,9 +184,9 @@ public class MenuManager : MonoBehaviour {
 	public IEnumerator HideMenuGotoLevelSelectCR(Transform gears, Transform dropdown, Transform closeIcon, float dropdownPosY, bool bShowClose, bool levelRetry)
 	{
 		audioManager.PlaySFX(4, false, 6);
-		iTween.MoveTo(dropdown.gameObject, iTween.Hash("y", dropdownPosY, "islocal",true, "time",1f, "easetype", iTween.EaseType.easeOutExpo, "onupdatetarget", dropdown.gameObject));
+		iTween.MoveTo(dropdown.gameObject, iTween.Hash("y", dropdownPosY, "islocal",true, "time",1f, "easetype", iTween.EaseType.easeOutExpo, "onupdatetarget", dropdown.gameObject, "ignoretimescale",true));
 		if(bShowClose)
-			iTween.MoveTo(closeIcon.gameObject, iTween.Hash("y", 35, "time",1f, "islocal",true,"easetype", iTween.EaseType.easeOutExpo, "onupdatetarget", closeIcon.gameObject));
+			iTween.MoveTo(closeIcon.gameObject, iTween.Hash("y", 35, "time",1f, "islocal",true,"easetype", iTween.EaseType.easeOutExpo, "onupdatetarget", closeIcon.gameObject, "ignoretimescale",true));
 
 		foreach(Transform gear in gears)
 		{
@@ -193,7 +195,9 @@ public class MenuManager : MonoBehaviour {
 			if(gear.name == "Close Gear" && bShowClose)
 				gear.GetComponent<Menu_GearRotation>().RotateGear(false);
 		}
-		yield return new WaitForSeconds(1.1f);
+		float hideEnd = Time.realtimeSinceStartup + 1.1f;
+		while(Time.realtimeSinceStartup < hideEnd)
+			yield return null;
 
 		// Static flags read by the newly created Level Select so it opens the info panel,
 		// optionally as a retry.

@@ -108,6 +108,8 @@ public class Menu_Challenges : MonoBehaviour {
 		// sweeps them all before rebuilding.
 		for(int count = 0; count < myParse.maxSaveSlots; count++) {
 			if(challengesScreen.transform.FindChild("Challenge_" + count)) {
+				// The row's picture was made for it, so it goes with the row.
+				Destroy(challengesScreen.transform.FindChild("Challenge_" + count).FindChild("Picture").GetComponent<UITexture>().mainTexture);
 				Destroy(challengesScreen.transform.FindChild("Challenge_" + count).gameObject);
 			}
 		}
@@ -159,6 +161,7 @@ public class Menu_Challenges : MonoBehaviour {
 		else {
 			loadingScreen.SetActive(false);
 			errorScreen.SetActive(true);
+			challengesScreen.SetActive(false);
 		}
 	}
 	

@@ -64,7 +64,8 @@ public class Menu_LevelFailed : MonoBehaviour {
 			title.text = "LEVEL " + gameManager.levelNumber + " FAILED";
 			GameAnalytics.NewProgressionEvent(GA_Progression.GAProgressionStatus.GAProgressionStatusFail, "Level " + gameManager.levelNumber, gameManager.currentScore);
 		}
-		// Retry starts disabled here; Update turns it on again once lives are above zero.
+		// Retry starts disabled here; Update turns it on again once lives are above zero, outside a
+		// challenge.
 		retryButton.isEnabled = false;
 		
 		// Counts the score label up from 0 over 3 seconds; iTween calls UpdateScore each step.
@@ -120,7 +121,7 @@ public class Menu_LevelFailed : MonoBehaviour {
 				retryButton.isEnabled = false;
 			}
 			else {
-				retryButton.isEnabled = true;
+				retryButton.isEnabled = !gameManager.isMultiplayer;
 				retryButtonLabel.text = "RETRY";
 			}
 		}

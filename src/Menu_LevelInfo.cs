@@ -603,7 +603,7 @@ public class Menu_LevelInfo : MonoBehaviour
 		
 	/// <summary>
 	/// Runs every frame and rewrites the play label and enabled state. It therefore overrides what
-	/// SetStartLabel sets whenever lives are zero, and replaces "LOADING" with "START CHALLENGE"
+	/// SetStartLabel sets whenever lives are zero, and leaves a loading challenge to SetStartLabel
 	/// once lives are above zero.
 	/// </summary>
 	void Update()
@@ -619,7 +619,7 @@ public class Menu_LevelInfo : MonoBehaviour
 				playButtonLabel.text = lifeSystem.lifeTimer;
 				playButton.isEnabled = false;
 			}
-			else
+			else if(!gameManager.isMultiplayer || gameManager.gameObject.GetComponent<MyParse>().challengeLoaded)
 			{
 				playButton.isEnabled = true;
 				

@@ -231,8 +231,7 @@ public class Menu_LevelSelect : MonoBehaviour {
 			}
 		}
 		if (!playerData.isPortrait) {
-			// Landscape uses a scale of 1 here but 0.9 in OrientationChanged.
-			grid.transform.localScale = new Vector3(1f, 1f, 1f);
+			grid.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
 			Vector3 newPos = grid.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(centeredIcon.transform.position);
 			SpringPosition.Begin(gameObject.transform.FindChild("Scroll View").gameObject, -newPos, 2f);
 		}
