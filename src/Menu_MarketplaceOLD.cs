@@ -83,7 +83,8 @@ public class Menu_MarketplaceOLD : MonoBehaviour
         );
 
         // Started by name so it can be stopped by name; switching tabs again while the Coins wait
-        // is pending starts a second coroutine rather than replacing the first.
+        // is pending replaces the first coroutine.
+        StopCoroutine("ShowScreen");
         StartCoroutine("ShowScreen", tab);
     }
 
@@ -93,6 +94,7 @@ public class Menu_MarketplaceOLD : MonoBehaviour
     /// </summary>
     IEnumerator ShowScreen(GameObject tab)
     {
+        loadingScreen.SetActive(false);
         errorScreen.SetActive(false);
         screenLives.SetActive(false);
         screenBoosts.SetActive(false);
@@ -108,10 +110,9 @@ public class Menu_MarketplaceOLD : MonoBehaviour
             // Toggling the component off and on resets its state before the forced centre.
             centerOnChild.enabled = false;
             centerOnChild.enabled = true;
-            centerOnChild.CenterOn(screenLives.transform.FindChild("Grid").transform.GetChild(0));
-            // The callback is assigned after the snap, so the snap itself does not update the
-            // label through this handler.
+            // The callback is assigned before the snap, so the snap itself updates the label.
             centerOnChild.onCenter = ChildCentered;
+            centerOnChild.CenterOn(screenLives.transform.FindChild("Grid").transform.GetChild(0));
             centerOnChild.springStrength = 3f;
         }
         else if (tab.transform.name == "Boosts")
@@ -121,8 +122,8 @@ public class Menu_MarketplaceOLD : MonoBehaviour
             centerOnChild.springStrength = 99999f;
             centerOnChild.enabled = false;
             centerOnChild.enabled = true;
-            centerOnChild.CenterOn(screenBoosts.transform.FindChild("Grid").transform.GetChild(0));
             centerOnChild.onCenter = ChildCentered;
+            centerOnChild.CenterOn(screenBoosts.transform.FindChild("Grid").transform.GetChild(0));
             centerOnChild.springStrength = 3f;
         }
         else if (tab.transform.name == "Coins")
