@@ -123,6 +123,7 @@ public class MyParse : MonoBehaviour
 	public void RetrieveGame (int slotNumber)
 	{
 		recievedGame = null;
+		challengeLoaded = false;
 		if (playerData.bUseFacebook == true) {
 			Debug.Log ("****RETRIEVING GAME FROM SERVER****");
 			StartCoroutine (ParseQueryCoroutine (ParseObject.GetQuery ("Challenges").WhereEqualTo ("FacebookID", FB.UserId).FirstAsync (), (ParseObject parseObject) => {

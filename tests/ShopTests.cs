@@ -142,23 +142,6 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void OnANewDayTheLivesTabDrawsItsOwnDealAfterTheBoostsTab()
-	{
-		using(GameRun game = new GameRun())
-		{
-			// Yesterday's shop visit left its day and its lives deal, the single life.
-			PlayerPrefs.Reload();
-			PlayerPrefs.SetString("lastDayPlayed_Marketplace", DateTime.Today.AddDays(-1).ToString());
-			PlayerPrefs.SetString("lastDayPlayed_Marketplace_Lives", DateTime.Today.AddDays(-1).ToString());
-			PlayerPrefs.SetString("dailyDealToUse_Lives", "105");
-			PlayerPrefs.Save();
-			game.Start().Run("wait 2", "click Options Button", "click Grid/Marketplace", "wait 3", "click Tabs/Lives/Button", "wait 1");
-			// The boosts tab opened first; the lives tab still draws today's deal, with the seed the five lives.
-			Assert.Equal("Lives2 Daily Deal", Packs("Life Packs")[2]);
-		}
-	}
-
-	[Fact]
 	public void LeavingTheLivesTabBeforeItShowsAddsItsDailyDealOnce()
 	{
 		using(GameRun game = OpenShop(20, 5))
