@@ -1305,8 +1305,7 @@ public class GridController : MonoBehaviour {
 			if(tempNum > 3){
 				// For 4 or more, the swapped tile in the match is kept and upgraded. Without a
 				// swapped tile, as in a cascade, a random holder tile not inside a miner case is
-				// picked. That random pick loops forever if every holder tile sits in a miner
-				// case.
+				// picked. When every holder tile sits in a miner case, none is kept.
 				foreach(GameObject obj in holder){
 					if(_tiles[(int)obj.transform.position.x, (int)obj.transform.position.y] != null)
 						if(_tiles[(int)obj.transform.position.x, (int)obj.transform.position.y] == _tileA || _tiles[(int)obj.transform.position.x, (int)obj.transform.position.y] == _tileB){
@@ -1317,7 +1316,7 @@ public class GridController : MonoBehaviour {
 							}
 						}
 				}
-				while(_objToSave.Count == 0 && holder.Count != 0){
+				while(_objToSave.Count == 0 && holder.Exists(obj => _minerCases[(int)obj.transform.position.x, (int)obj.transform.position.y] == null)){
 					
 					//Check that isn't a miner
 					int myRandom = Random.Range(0, holder.Count);
@@ -1336,7 +1335,7 @@ public class GridController : MonoBehaviour {
 			}
 			
 			//Downgrade the shinies
-			if(tMatch || lMatch){
+			if((tMatch || lMatch) && _objToSave.Count > 0){
 				if(_objToSave[0].GetComponent<Tile>().upgradeType == Tile.UpgradeType.Advanced){
 					advanceType = _objToSave[0].GetComponent<Tile>().advanceDirection;
 					grabbedType = Tile.UpgradeType.Advanced;
@@ -2294,8 +2293,9 @@ public class GridController : MonoBehaviour {
 		else if(hints > 0){
 			if(show){
 				int rand = Random.Range(0, hintTiles.Count);
-				// This loop ends because moveAdvance proves at least one entry has priority 0.
-				if(moveAdvance)
+				// This loop ends only while an entry of priority 0 is left; the removals above can
+				// take away every plain hint.
+				if(moveAdvance && hintPriority.Contains(0))
 					while(hintPriority[rand] == 1)
 						rand = Random.Range(0, hintTiles.Count);
 				hintObject = hintTiles[rand];

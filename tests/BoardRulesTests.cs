@@ -90,6 +90,13 @@ static class Boards
 		return GameObject.FindWithTag("ScorePopUp").GetComponent<UILabel>().text;
 	}
 
+	// Carries out the commands on another thread and tells whether they ended within the given seconds, so that a
+	// board that stops the game fails its case instead of holding up the run.
+	public static bool EndsWithin(GameRun game, int seconds, params string[] commands)
+	{
+		return System.Threading.Tasks.Task.Run(() => game.Run(commands)).Wait(seconds * 1000);
+	}
+
 	// Texts of the messages shown over the board at the moment.
 	public static IEnumerable<string> Messages()
 	{
@@ -307,6 +314,24 @@ public class BoardRulesTests
 			Assert.Equal(4, gameManager.targetProgress);
 			Assert.Equal(Tile.TileType.Miner, Boards.At(4, 4).tileType);
 			Assert.Equal("t_Hazard_M", Boards.At(4, 4).GetComponent<SpriteRenderer>().sprite.name);
+		}
+	}
+
+	[Fact]
+	public void AFollowOnMatchOfFourWhoseTilesAreAllInCasesHitsTheCasesAndPlayGoesOn()
+	{
+		using(GameRun game = Boards.Play(5))
+		{
+			GridController grid = game.Get<GridController>("GameCamera");
+			GameObject glass = grid._minerCases[4, 4];
+			foreach(int x in new[] { 2, 3, 5 })
+				grid._minerCases[x, 4] = UnityEngine.Object.Instantiate(glass, new Vector3(x, 4, -1), Quaternion.identity) as GameObject;
+			Boards.Set("G24 G34 G44 G54 S06 S16 S27");
+			Assert.True(Boards.EndsWithin(game, 30, "swipe 2 7 2 6", "wait 3"));
+
+			// Each scan after a drop finds the line again and hits every case, until the cases break.
+			Assert.Equal(0, glass.GetComponent<MinerCase>().health);
+			Assert.Equal(Tile.TileType.Miner, Boards.At(4, 4).tileType);
 		}
 	}
 

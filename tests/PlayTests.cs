@@ -79,6 +79,23 @@ public class PlayTests
 		}
 	}
 
+	// The only plain move swaps a tile under a cover, which a hint leaves out; the hint then points at the TNT.
+	[Fact]
+	public void AHintWhosePlainMovesAreAllUnderCoversPointsAtABonusMove()
+	{
+		using(GameRun game = Boards.Play(3))
+		{
+			Boards.Set("G14 G24 G35 X77");
+			foreach(Tile tile in new[] { Boards.At(7, 6), Boards.At(6, 8) })
+			{
+				tile.tileType = Tile.TileType.Sapphire;
+				tile.SetSprite();
+			}
+			Assert.True(Boards.EndsWithin(game, 30, "wait 6"));
+			Assert.Contains(GameObject.FindGameObjectsWithTag("HintParticles"), p => p.transform.position == new Vector3(7, 7, 0));
+		}
+	}
+
 	[Fact]
 	public void MovesCountDownPerSwapAndATimedLevelCountsDownInSeconds()
 	{
