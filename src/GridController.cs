@@ -1400,7 +1400,7 @@ public class GridController : MonoBehaviour {
 						if(grabbedType == Tile.UpgradeType.Advanced){
 							gameManager.CheckTargetTile("advanced");
 							for(int j = 0; j < _objToSave[0].transform.childCount; j++){
-								if(_objToSave[0].transform.GetChild(j).tag == "advanceParticles(Clone)" && _objToSave[0].GetComponent<Tile>().upgradeType != Tile.UpgradeType.Advanced)
+								if(_objToSave[0].transform.GetChild(j).name == "advanceParticles(Clone)" && _objToSave[0].GetComponent<Tile>().upgradeType != Tile.UpgradeType.Advanced)
 									Destroy(_objToSave[0].transform.GetChild(j).gameObject);
 							}
 							if((int)advanceType == 0){
@@ -2323,8 +2323,8 @@ public class GridController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// DumbAI picks a random valid tile and one random neighbour. dir 4 leaves the tile in place,
-	/// so the pair fails and the loop tries again.
+	/// DumbAI picks a random valid tile and one random neighbour; a pair that fails makes the
+	/// loop try again.
 	/// </summary>
 	IEnumerator DumbAI(){
 		if(!isBeingDumb){
@@ -2350,7 +2350,7 @@ public class GridController : MonoBehaviour {
 								aPos = new Vector2(randomX, randomY);
 							}
 					if(validTileA){
-						int dir = Random.Range(0,5);
+						int dir = Random.Range(0,4);
 						int xDir = 0;
 						int yDir = 0;
 						switch (dir) {
@@ -2644,7 +2644,10 @@ public class GridController : MonoBehaviour {
 			d.GetComponent<Drill>().SetMovement (new Vector3(9, y, 0), new Vector3(-1, y, 0));
 			for(int x = 8; x > -1; x--){
 				if(_tiles[x, y] != null)
-					if(_tiles[x,y].GetComponent<Tile>().tileType != Tile.TileType.Invisible){
+					if(_tiles[x,y].GetComponent<Tile>().tileType == Tile.TileType.Miner){
+						HitMiner(x, y);
+					}
+					else if(_tiles[x,y].GetComponent<Tile>().tileType != Tile.TileType.Invisible){
 						DestroyTile(x, y, true);
 					}
 				yield return new WaitForSeconds(.1f);
@@ -2771,7 +2774,10 @@ public class GridController : MonoBehaviour {
 			d.GetComponent<Drill>().SetMovement(new Vector3(x, 9, 0), new Vector3(x, -1, 0));
 			for(int y = 8; y > -1; y--){
 				if(_tiles[x, y] != null)
-					if(_tiles[x,y].GetComponent<Tile>().tileType != Tile.TileType.Invisible){
+					if(_tiles[x,y].GetComponent<Tile>().tileType == Tile.TileType.Miner){
+						HitMiner(x, y);
+					}
+					else if(_tiles[x,y].GetComponent<Tile>().tileType != Tile.TileType.Invisible){
 						DestroyTile(x, y, true);
 					}
 				yield return new WaitForSeconds(.1f);
@@ -3909,6 +3915,7 @@ public class GridController : MonoBehaviour {
 												myLoop = 0;
 												while(_minerCases[startX, startY] != null && myLoop < 10){
 													myLoop++;
+													rand = Random.Range(0,3);
 													startX = (int)startTiles[rand].transform.position.x;
 													startY = (int)startTiles[rand].transform.position.y;
 												}
@@ -3943,6 +3950,7 @@ public class GridController : MonoBehaviour {
 												myLoop = 0;
 												while(_minerCases[startX, startY] != null && myLoop < 10){
 													myLoop++;
+													rand = Random.Range(0,3);
 													startX = (int)startTiles[rand].transform.position.x;
 													startY = (int)startTiles[rand].transform.position.y;
 												}
@@ -3975,6 +3983,7 @@ public class GridController : MonoBehaviour {
 												myLoop = 0;
 												while(_minerCases[startX, startY] != null && myLoop < 10){
 													myLoop++;
+													rand = Random.Range(0,3);
 													startX = (int)startTiles[rand].transform.position.x;
 													startY = (int)startTiles[rand].transform.position.y;
 												}
@@ -4007,6 +4016,7 @@ public class GridController : MonoBehaviour {
 												myLoop = 0;
 												while(_minerCases[startX, startY] != null && myLoop < 10){
 													myLoop++;
+													rand = Random.Range(0,3);
 													startX = (int)startTiles[rand].transform.position.x;
 													startY = (int)startTiles[rand].transform.position.y;
 												}
@@ -4042,6 +4052,7 @@ public class GridController : MonoBehaviour {
 														myLoop = 0;
 														while(_minerCases[startX, startY] != null && myLoop < 10){
 															myLoop++;
+															rand = Random.Range(0,4);
 															startX = (int)startTiles[rand].transform.position.x;
 															startY = (int)startTiles[rand].transform.position.y;
 														}

@@ -221,10 +221,12 @@ public class Tile : MonoBehaviour {
 			myAnimator.enabled = false;
 		}
 
-		// Particles stop on every refresh; only the Plutonium case restarts them.
+		// Particles and the opal loop stop on every refresh; only the Plutonium and Opal cases
+		// restart them.
 		if(!name.Contains("MP") && plutoniumParticles.isPlaying) {
 			plutoniumParticles.Stop();
 		}
+		StopCoroutine("OpalAnimation");
 
 		if (spriteManager == null) {
 			spriteManager = GameObject.FindGameObjectWithTag("GameCamera").GetComponent<SpriteManager>();
