@@ -11,7 +11,7 @@ public class StatsTests
 {
 	// Opens Level 1 from the main menu, as Level Info's Play does, with that progress, limit and target score, and
 	// closes the tutorial that the first level opens; the boosts named are taken into it.
-	static void StartLevel(GameRun game, int progress, LevelData.LimitType limitType, int limit, int targetScore, params string[] boosts)
+	static void StartLevel(GameRun game, int progress, LevelData.LimitType limitType, int limit, int targetScore)
 	{
 		game.Get<PlayerData>("GameManager").levelProgress = progress;
 		LevelData level = Resources.Load<GameObject>("Levels/Level1").GetComponent<LevelData>();
@@ -19,8 +19,6 @@ public class StatsTests
 		level.limit = limit;
 		level.targetLimit = targetScore;
 		game.Run("wait 2", "click Play", "wait 3", "click Level 1", "wait 1");
-		foreach(string boost in boosts)
-			game.Run("click Tabs/Boosts/Button", "click Boost Screen/Scroll View/Grid/" + boost);
 		game.Run("click Level Info/Dropdown Selections/Grid/Play", "wait 3");
 		if(Host.Find("Tutorial/Close") != null)
 			game.Run("click Tutorial/Close", "wait 2");
@@ -99,7 +97,7 @@ public class StatsTests
 	}
 
 	[Fact]
-	public void StarsGainedOverTheLevelsRatingAreCountedAndALevelWonOutsideAChallengeWithFiftyStarsUnlocksNeitherTheNoBoostNorThe200StarAchievement()
+	public void StarsGainedOverTheLevelsRatingAreCountedAndNeitherTheNoBoostNorThe200StarAchievementComesEarly()
 	{
 		using(GameRun game = new GameRun().Start())
 		{
