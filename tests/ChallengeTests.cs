@@ -245,14 +245,28 @@ public class ChallengeTests
 		}
 	}
 
-	// Ada logs in once, which makes her Challenges object; Ben logs in and wins level 4 with a TNT boost.
-	static void BenWinsAndAdaIsOnParse(GameRun game)
+	// Ada logs in once, which makes her Challenges object; then Ben logs in.
+	static void AdaAndBenLogIn(GameRun game)
 	{
 		As(game, Ada);
 		ToggleFacebook(game);
 		As(game, Ben);
 		ToggleFacebook(game);
+	}
+
+	// Then Ben wins level 4 with a TNT boost.
+	static void BenWinsAndAdaIsOnParse(GameRun game)
+	{
+		AdaAndBenLogIn(game);
 		WinLevelFour(game, "tnt");
+	}
+
+	// Then Ben sends Ada his saved game as a challenge, the given number of times.
+	static void BenSendsAda(GameRun game, int challenges)
+	{
+		AdaAndBenLogIn(game);
+		for(int n = 0; n < challenges; n++)
+			game.Run("send Game Camera SaveGame", "send GameManager SetChallenge " + Ada);
 	}
 
 	// Then Ben challenges the friend centred first in his list, Ada, to beat the score given (the score that the
@@ -304,12 +318,7 @@ public class ChallengeTests
 	{
 		using(GameRun game = new GameRun())
 		{
-			As(game, Ada);
-			ToggleFacebook(game);
-			As(game, Ben);
-			ToggleFacebook(game);
-			for(int n = 0; n < 6; n++)
-				game.Run("send Game Camera SaveGame", "send GameManager SetChallenge " + Ada);
+			BenSendsAda(game, 6);
 			ParseObject challenges = Challenges(Ada);
 			Assert.Equal(5, Enumerable.Range(0, 6).Count(i => challenges.TryGetValue("Challenge_" + i, out ParseFile f)));
 
@@ -342,12 +351,7 @@ public class ChallengeTests
 	{
 		using(GameRun game = new GameRun())
 		{
-			As(game, Ada);
-			ToggleFacebook(game);
-			As(game, Ben);
-			ToggleFacebook(game);
-			for(int n = 0; n < 3; n++)
-				game.Run("send Game Camera SaveGame", "send GameManager SetChallenge " + Ada);
+			BenSendsAda(game, 3);
 			Challenges(Ada).TryGetValue("ChallengeData_0", out ParseFile missing);
 			Challenges(Ada).TryGetValue("ChallengeData_1", out ParseFile corrupt);
 			File.Delete(missing.Url.LocalPath);
