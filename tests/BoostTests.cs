@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The in-level HUD and the boosts used during a level (issue 9).
+// The in-level HUD and the boosts used during a level.
 public class BoostTests
 {
 	// Opens a level (Level 1 unless named) from the main menu with the given boosts taken in Level Info, as a player

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Turning the device: the menu anchor, the cameras, the level's HUD and Level Select follow it (issue 13).
+// Turning the device: the menu anchor, the cameras, the level's HUD and Level Select follow it.
 public class OrientationTests
 {
 	const string Play = "click Level Info/Dropdown Selections/Grid/Play";

@@ -6,7 +6,7 @@ using UnityEngine.Advertisements;
 using Xunit;
 
 // After each level: the lifetime stats kept, achievements and the best score sent to Google Play, an ad now and then,
-// and the analytics events (issue 12). The stand-ins' recorded lists are static: each test empties those it reads.
+// and the analytics events. The stand-ins' recorded lists are static: each test empties those it reads.
 public class StatsTests
 {
 	// Opens Level 1 from the main menu, as Level Info's Play does, with that progress, limit and target score, and
