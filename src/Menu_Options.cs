@@ -189,7 +189,6 @@ public class Menu_Options : MonoBehaviour {
         playerData.bUseFacebook = !playerData.bUseFacebook;
 
         MyFacebook mFacebook = GameObject.FindGameObjectWithTag("GameManager").GetComponent<MyFacebook>();
-        MyParse mParse       = GameObject.FindGameObjectWithTag("GameManager").GetComponent<MyParse>();
 
         if(playerData.bUseFacebook)
         {
@@ -197,7 +196,7 @@ public class Menu_Options : MonoBehaviour {
         }
         else
         {
-            mFacebook.ClearFriendsDict();
+            mFacebook.ClearFriendsList();
             options.FindChild("Challenges").GetComponent<UIButton>().isEnabled = false;
 
             if (OnFacebookDisabled != null)
@@ -214,7 +213,6 @@ public class Menu_Options : MonoBehaviour {
         playerData.bUseFacebook = !playerData.bUseFacebook;
 
         MyFacebook mFacebook = GameObject.FindGameObjectWithTag("GameManager").GetComponent<MyFacebook>();
-        MyParse mParse       = GameObject.FindGameObjectWithTag("GameManager").GetComponent<MyParse>();
 
         if(playerData.bUseFacebook)
         {
@@ -226,7 +224,7 @@ public class Menu_Options : MonoBehaviour {
             options.FindChild("Facebook").GetComponent<UIToggle>().Set(!playerData.bUseFacebook);
             options.FindChild("Challenges").GetComponent<UIButton>().isEnabled = false;
 
-            mFacebook.ClearFriendsDict();
+            mFacebook.ClearFriendsList();
 
             if (OnFacebookDisabled != null)
                 OnFacebookDisabled();

@@ -200,14 +200,13 @@ public class MyAchievementsLeaderboards : MonoBehaviour
 
 	public void UpdateLeaderboards()	//As long as the player is connected to a GooglePlay Account, submit the players topscore to the global leaderboards
 	{
-		// bestScore goes through its string form into a long for SubmitScoreById. That text must
-		// be a plain integer, or long.Parse throws FormatException.
 		if (GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED)
 		{
 			//**************************************POSSIBLE LEADERBOARDS*****************************************
 			//1. Top Scorers!
 
-			SA_Singleton<GooglePlayManager>.instance.SubmitScoreById("LEADERBOARD_ID_TOP_SCORERS", long.Parse(statController.bestScore.ToString()));
+			SA_Singleton<GooglePlayManager>.instance.SubmitScoreById("LEADERBOARD_ID_TOP_SCORERS", statController.bestScore);
+
 		}
 	}
 }

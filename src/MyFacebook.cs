@@ -165,25 +165,24 @@ public class MyFacebook : MonoBehaviour
 		}
 		else
 		{
-			Dictionary<string, object> params1 = Facebook.MiniJSON.Json.Deserialize(result.Text) as Dictionary<string, object>;
+			Dictionary<string, object> response = Facebook.MiniJSON.Json.Deserialize(result.Text) as Dictionary<string, object>;
 			object data;
 
-			if (params1.TryGetValue ("friends", out data))
+			if (response.TryGetValue ("friends", out data))
 			{
-				List<object> data1 = (List<object>) ((Dictionary<string, object>)data)["data"]; // GET ALL OF THE PLAYERS FACEBOOK FRIENDS THAT PLAY MINER:GEM_QUEST
-				Debug.Log("****WE FOUND " + data1.Count.ToString() + " FRIENDS ON FACEBOOK PLAYING THIS GAME****");
+				List<object> friendList = (List<object>) ((Dictionary<string, object>)data)["data"]; // GET ALL OF THE PLAYERS FACEBOOK FRIENDS THAT PLAY MINER:GEM_QUEST
+				Debug.Log("****WE FOUND " + friendList.Count.ToString() + " FRIENDS ON FACEBOOK PLAYING THIS GAME****");
 
-				foreach (Dictionary<string, object> friends in data1) // GET DATA ON EACH FRIEND AND HOLD IT IN THE FACEBOOKFRIENDS CLASS
+				foreach (Dictionary<string, object> friend in friendList) // GET DATA ON EACH FRIEND AND HOLD IT IN THE FACEBOOKFRIENDS CLASS
 				{
 					FacebookFriend newFriend = new FacebookFriend();
-					newFriend.facebookID = friends["id"].ToString();
-					newFriend.name = friends["name"].ToString();
+					newFriend.facebookID = friend["id"].ToString();
+					newFriend.name = friend["name"].ToString();
 					
-					object pictureOBJ = friends["picture"];
-					Dictionary<string, object> picture = (Dictionary<string, object>) ((Dictionary<string, object>) (pictureOBJ))["data"];
+					Dictionary<string, object> picture = (Dictionary<string, object>) ((Dictionary<string, object>) friend["picture"])["data"];
 
 					object scoresOBJ;
-					if(friends.TryGetValue("scores", out scoresOBJ))
+					if(friend.TryGetValue("scores", out scoresOBJ))
 					{
 						List<object> scores = (List<object>) ((Dictionary<string, object>) (scoresOBJ))["data"];
 						// Uses the first score entry as the friend's level and assumes the list
@@ -227,7 +226,7 @@ public class MyFacebook : MonoBehaviour
 	/// FriendsCallback appends without clearing, so call this before fetching friends again to
 	/// avoid duplicate entries.
 	/// </summary>
-	public void ClearFriendsDict()
+	public void ClearFriendsList()
 	{
 		facebookFriends.Clear();
 	}
@@ -261,9 +260,9 @@ public class MyFacebook : MonoBehaviour
 		// request succeeds.
 		GetComponent<MyParse>().SetChallenge(challengeFriendsID);
 
-		string[] strOne = new string[] {challengeFriendsID};
+		string[] recipients = new string[] {challengeFriendsID};
 
-		FB.AppRequest("Can you beat me at Miner: Gem Quest?", strOne ,null, null, null, null, "Miner:Gem Quest Challenge!", ChallengeCallback);
+		FB.AppRequest("Can you beat me at Miner: Gem Quest?", recipients ,null, null, null, null, "Miner:Gem Quest Challenge!", ChallengeCallback);
 
 		// Cleared right after sending, so each challenge needs the friend's ID set again.
 		challengeFriendsID = string.Empty;

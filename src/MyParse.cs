@@ -22,7 +22,7 @@ public class MyParse : MonoBehaviour
 
 	public Dictionary<string, GameData> challengeData = new Dictionary<string, GameData>();
 	public bool challengeLoaded;
-	private Dictionary<string, ParseFile> tempParseFileURLs = new Dictionary<string, ParseFile>();
+	private Dictionary<string, ParseFile> challengeDataFiles = new Dictionary<string, ParseFile>();
 	private Game recievedGame;
 
 	bool parseLoadedChallenges = false;
@@ -91,7 +91,7 @@ public class MyParse : MonoBehaviour
 
 	public void RefreshChallenges ()
 	{
-		tempParseFileURLs.Clear ();
+		challengeDataFiles.Clear ();
 		challengeData.Clear ();
 		if (playerData.bUseFacebook == true) {
 			Debug.Log ("****REFRESHING CHALLENGE DATA****");
@@ -105,7 +105,7 @@ public class MyParse : MonoBehaviour
 					ParseFile tempParseFile;
 					for (int i = 0; i < maxSaveSlots; i++) {
 						if (parseObject.TryGetValue ("ChallengeData_" + i, out tempParseFile)) {
-							tempParseFileURLs.Add ("URL_" + i, tempParseFile);
+							challengeDataFiles.Add ("URL_" + i, tempParseFile);
 							Debug.Log ("****FOUND CHALLENGE DATA IN SLOT " + i + "****");
 						} else {
 							Debug.Log ("****NO CHALLENGE DATA IN SLOT " + i + "****");
@@ -141,8 +141,8 @@ public class MyParse : MonoBehaviour
 
 	public void SetChallenge (string facebookID)
 	{
-		ParseFile fileRef = SerializeChallengeDataFile ();
-		ParseFile fileRef2 = SerializeChallengeFile ();
+		ParseFile challengeDataFile = SerializeChallengeDataFile ();
+		ParseFile challengeFile = SerializeChallengeFile ();
 		Debug.Log ("****SETTING UP PLAYER CHALLENGE****");
 		StartCoroutine (ParseQueryCoroutine (ParseObject.GetQuery ("Challenges").WhereEqualTo ("FacebookID", facebookID).FirstAsync (), (ParseObject parseObject) => {
 
@@ -162,8 +162,8 @@ public class MyParse : MonoBehaviour
 				}
 				if (challengeSlot != -1) {
 					Debug.Log ("****SETTING NEW CHALLENGE AND CHALLENGE DATA IN SLOT " + challengeSlot + " ****");
-					parseObject ["ChallengeData_" + challengeSlot] = fileRef;
-					parseObject ["Challenge_" + challengeSlot] = fileRef2;
+					parseObject ["ChallengeData_" + challengeSlot] = challengeDataFile;
+					parseObject ["Challenge_" + challengeSlot] = challengeFile;
 					var saveTask = parseObject.SaveAsync ();
 					saveTask.ContinueWith (t => Debug.Log (t.IsFaulted ? "****COULD NOT SAVE CHALLENGE ON FRIENDS PARSE ACCOUNT****" : "****CHALLENGE SAVED ON FRIENDS PARSE ACCOUNT****"));
 				} else {
@@ -194,12 +194,11 @@ public class MyParse : MonoBehaviour
 
 	private ParseFile SerializeChallengeDataFile ()
 	{
-		BinaryFormatter bf2 = new BinaryFormatter ();
-		MemoryStream file2 = new MemoryStream ();
-		bf2.Serialize (file2, challengeDataToSend);
+		BinaryFormatter bf = new BinaryFormatter ();
+		MemoryStream file = new MemoryStream ();
+		bf.Serialize (file, challengeDataToSend);
 
-		ParseFile fileRef = new ParseFile ("Data", file2.ToArray ());
-		return fileRef;
+		return new ParseFile ("Data", file.ToArray ());
 	}
 
 	private ParseFile SerializeChallengeFile ()
@@ -208,15 +207,14 @@ public class MyParse : MonoBehaviour
 		MemoryStream file = new MemoryStream ();
 		bf.Serialize (file, challengeToSend);
 		
-		ParseFile fileRef2 = new ParseFile ("Challenge", file.ToArray ());
-		return fileRef2;
+		return new ParseFile ("Challenge", file.ToArray ());
 	}
 
 	IEnumerator DeserializeChallengeDataFiles ()
 	{
 		for (int i = 0; i < maxSaveSlots; i++) {
 			ParseFile tempParseFile;
-			if (tempParseFileURLs.TryGetValue ("URL_" + i, out tempParseFile)) {
+			if (challengeDataFiles.TryGetValue ("URL_" + i, out tempParseFile)) {
 				WWW request = new WWW (tempParseFile.Url.ToString ());
 				while (!request.isDone)
 					yield return null;
@@ -226,8 +224,7 @@ public class MyParse : MonoBehaviour
 				}
 				BinaryFormatter binaryFormatter = new BinaryFormatter ();
 				binaryFormatter.Binder = new ChallengeBinder ();
-				byte[] bytefile = request.bytes;
-				MemoryStream mStream = new MemoryStream (bytefile);
+				MemoryStream mStream = new MemoryStream (request.bytes);
 				try {
 					GameData tempDataGame = binaryFormatter.Deserialize (mStream) as GameData;
 					challengeData.Add ("ChallengeData_" + i, tempDataGame);
@@ -249,11 +246,10 @@ public class MyParse : MonoBehaviour
 				yield return null;
 			BinaryFormatter binaryFormatter = new BinaryFormatter ();
 			binaryFormatter.Binder = new ChallengeBinder ();
-			byte[] bytefile = request.bytes;
-			MemoryStream mStream = new MemoryStream (bytefile);
+			MemoryStream mStream = new MemoryStream (request.bytes);
 			Game tempGame = binaryFormatter.Deserialize (mStream) as Game;
-			SaveFile.savedGame = new Game ();
 			SaveFile.savedGame = tempGame;
+
 			Debug.Log ("****GAME RECIEVED AND IS READY TO PLAY****");
 			challengeLoaded = true;
 		} else {
