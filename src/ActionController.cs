@@ -87,10 +87,8 @@ public class ActionController : MonoBehaviour
 
 	public void LoadGame()
 	{
-		Game game = new Game();
-		// The new Game is replaced at once; replay uses whatever SaveFile.savedGame holds.
-		game = SaveFile.savedGame;
-		actions = game.actions;
+		// Replay uses whatever SaveFile.savedGame holds.
+		actions = SaveFile.savedGame.actions;
 		UpdateGrid();
 	}
 
@@ -105,10 +103,8 @@ public class ActionController : MonoBehaviour
 	/// </summary>
 	public void LoadLocal()
 	{
-		Game game = new Game();
 		SaveFile.Load();
-		game = SaveFile.savedGame;
-		actions = game.actions;
+		actions = SaveFile.savedGame.actions;
 	}
 
 	void SetBG()
@@ -446,7 +442,8 @@ public class ActionController : MonoBehaviour
 			Tile.TileType upType = (Tile.TileType)actions[currentAction];
 			currentAction++;
 			Tile.MinerLetter letter = (Tile.MinerLetter)actions[currentAction];
-			mpTiles[upX, upY].GetComponent<Tile>().tileType = (Tile.TileType)upType;
+			mpTiles[upX, upY].GetComponent<Tile>().tileType = upType;
+
 			mpTiles[upX, upY].GetComponent<Tile>().minerLetter = letter;
 			mpTiles[upX, upY].GetComponent<Tile>().SetSprite();
 			currentAction++;

@@ -405,12 +405,11 @@ public class GameManager : MonoBehaviour
 	
 	public void UpdateLimit()
 	{
-		int num = limit;
-		
 		if(bMoves == true)
-			limitText.GetComponent<TextMesh>().text = "Moves: " + num;
+			limitText.GetComponent<TextMesh>().text = "Moves: " + limit;
 		else
-			limitText.GetComponent<TextMesh>().text = "Time: " + num + "s";
+			limitText.GetComponent<TextMesh>().text = "Time: " + limit + "s";
+
 	}
 	
 	// Check to see if the game has finished depending on the limit (moves or time)

@@ -647,7 +647,6 @@ public class GridController : MonoBehaviour {
 						// Timed levels pop half the remaining seconds, rounded up. For example, 7
 						// s gives 4.
 						float myTime = gameManager.limit / 2f;
-						int newTime = Mathf.CeilToInt(myTime);
 						if(!poppingRandom)
 							if(!explodingTNT)
 								if(movingCount == 0){
@@ -1364,9 +1363,8 @@ public class GridController : MonoBehaviour {
 						_objToSave[0].GetComponent<Tile>().upgradeType = Tile.UpgradeType.Advanced;
 						Transform par = Instantiate(advanceParticles, _objToSave[0].transform.position, Quaternion.identity) as Transform;
 						par.parent = _objToSave[0].transform;
-						int myParticle = (int)myType;
 						audioManager.PlaySFX(63, true, 3);
-						_upgradedShiny.Add(new Vector3((int)myX, (int)myY, 0));
+						_upgradedShiny.Add(new Vector3(myX, myY, 0));
 						count++;
 						break;
 					case 5:
@@ -1377,7 +1375,7 @@ public class GridController : MonoBehaviour {
 						}
 						origType = myType;
 						_objToSave[0].GetComponent<Tile>().tileType = Tile.TileType.Plutonium;
-						_upgradedShiny.Add(new Vector3((int)myX, (int)myY, 1));
+						_upgradedShiny.Add(new Vector3(myX, myY, 1));
 						audioManager.PlaySFX(66, true);
 						break;
 					default:
@@ -2943,8 +2941,7 @@ public class GridController : MonoBehaviour {
 		yield return new WaitForSeconds(0.6f);
 		cs.BigShake();
 		audioManager.PlaySFX(23, false);
-		foreach(GameObject item in _destroyer){
-			GameObject tempTile = item;
+		foreach(GameObject tempTile in _destroyer){
 			if(tempTile != null){
 				// Scale is reset before removal, because the pooled tile is reused later.
 				tempTile.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
@@ -4124,7 +4121,8 @@ public class GridController : MonoBehaviour {
 	/// </summary>
 	IEnumerator AddScore(int amount){
 		if(myScore == 0){
-			myScoreObject = NGUITools.AddChild(GameObject.FindWithTag("MenuManager").transform.FindChild("Anchor - Center").gameObject, popupScore) as GameObject;
+			myScoreObject = NGUITools.AddChild(GameObject.FindWithTag("MenuManager").transform.FindChild("Anchor - Center").gameObject, popupScore);
+
 		}
 		myScore += (amount * boostMulti);
 		yield return null;

@@ -52,7 +52,7 @@ public class InputController : MonoBehaviour
 				Vector3 ray = gameCamera.ScreenToWorldPoint(Input.mousePosition);
 				// A zero direction makes this a point test under the cursor, limited to layer 8,
 				// the same layer ShovelController snaps onto.
-				hit = Physics2D.Raycast((Vector2)ray, Vector2.zero, 99f, (1<<8));
+				hit = Physics2D.Raycast(ray, Vector2.zero, 99f, (1<<8));
 				if (hit.collider != null && hit.collider.gameObject.tag == "Tile") {
 					Tile.TileType type = hit.collider.GetComponent<Tile>().tileType;
 					// Grid indices come from truncating world positions, so tiles must sit on
@@ -90,7 +90,7 @@ public class InputController : MonoBehaviour
 				activeInput = true;
 				RaycastHit2D hit;
 				Vector3 ray = gameCamera.ScreenToWorldPoint(Input.mousePosition);
-				hit = Physics2D.Raycast((Vector2)ray, Vector2.zero);
+				hit = Physics2D.Raycast(ray, Vector2.zero);
 				if(hit.collider != null && hit.collider.gameObject.tag == "Tile") {
 					if(hit.collider.GetComponent<Tile>().tileType == Tile.TileType.Dirt
 						|| hit.collider.GetComponent<Tile>().tileType == Tile.TileType.Coal
@@ -113,7 +113,7 @@ public class InputController : MonoBehaviour
 			if(activeInput) {
 				RaycastHit2D hit;
 				Vector3 ray = gameCamera.ScreenToWorldPoint(Input.mousePosition);
-				hit = Physics2D.Raycast((Vector2)ray, Vector2.zero);
+				hit = Physics2D.Raycast(ray, Vector2.zero);
 				if(hitFirst && hit.collider != null && hit.collider.gameObject.tag == "Tile") {
 					if(hit.collider.GetComponent<Tile>().tileType == Tile.TileType.Dirt
 						|| hit.collider.GetComponent<Tile>().tileType == Tile.TileType.Coal

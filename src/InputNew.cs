@@ -20,7 +20,7 @@ public class InputNew : MonoBehaviour {
 		if (Input.GetMouseButton(0)) {
 			RaycastHit2D hit;
 			Vector3 ray = gameCamera.ScreenToWorldPoint(Input.mousePosition);
-			hit = Physics2D.Raycast((Vector2)ray, Vector2.zero);
+			hit = Physics2D.Raycast(ray, Vector2.zero);
 			if(hit.collider != null) {
 				count++;
 				if(count == 10) {

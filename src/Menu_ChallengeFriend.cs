@@ -95,8 +95,8 @@ public class Menu_ChallengeFriend : MonoBehaviour {
 		sendChallengeButton.isEnabled = false;
 
 		//determine if player has any friends
-		int count = myFacebook.facebookFriends.Count;
-		if(count > 0)
+		if(myFacebook.facebookFriends.Count > 0)
+
 		{
 			StartCoroutine(UpdateFriendsScreen());
 		}

@@ -81,8 +81,7 @@ public class Menu_LevelInfo : MonoBehaviour
 			
 			level = Resources.Load("Levels/Level" + gameManager.mpLevelNumber.ToString()) as GameObject;
 			
-			GameObject myObject = NGUITools.AddChild(challenge, GameManager.challengerInfo);
-			myObject.SetActive(true);
+			NGUITools.AddChild(challenge, GameManager.challengerInfo).SetActive(true);
 			
 
 			challenge.SetActive(true);
@@ -385,7 +384,8 @@ public class Menu_LevelInfo : MonoBehaviour
 	
 	private void SpawnSpark(Transform star)
 	{
-		GameObject spark = Instantiate(Resources.Load("Menus/Star Spark"), star.position, star.rotation) as GameObject;
+		Instantiate(Resources.Load("Menus/Star Spark"), star.position, star.rotation);
+
 	}
 
 	

@@ -81,8 +81,7 @@ public class Menu_LevelPassed : MonoBehaviour
 			SP.SetActive(false);
 			MP.SetActive(true);
 			
-			GameObject myObject = NGUITools.AddChild(MP.transform.FindChild("Challenge").gameObject, GameManager.challengerInfo);
-			myObject.SetActive(true);
+			NGUITools.AddChild(MP.transform.FindChild("Challenge").gameObject, GameManager.challengerInfo).SetActive(true);
 		}
 		else
 		{
@@ -177,7 +176,8 @@ public class Menu_LevelPassed : MonoBehaviour
 	
 	private void SpawnSpark(Transform star)
 	{
-		GameObject spark = Instantiate(Resources.Load("Menus/Star Spark"), star.position, star.rotation) as GameObject;
+		Instantiate(Resources.Load("Menus/Star Spark"), star.position, star.rotation);
+
 	}
 	
 	private void UpdateScore(int value)

@@ -86,11 +86,9 @@ public class Menu_LevelSelect : MonoBehaviour {
 				// reaches the played level.
 				continued = true;
 				centeredIcon = iconGO;
-				Vector3 newPos = grid.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(iconGO.transform.position);
 			}
 			if (i == gameManager.mpLevelNumber && gameManager.isMultiplayer) {
 				centeredIcon = iconGO;
-				Vector3 newPos = grid.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(iconGO.transform.position);
 			}
 			
 			// The current progress level matches neither branch and keeps the state set by

@@ -53,7 +53,7 @@ public class ShovelController : MonoBehaviour {
 				// selection.
 				RaycastHit2D hit;
 				Vector3 ray = gameCamera.ScreenToWorldPoint(Input.mousePosition);
-				hit = Physics2D.Raycast((Vector2)ray, Vector2.zero, 99f, (1<<9));
+				hit = Physics2D.Raycast(ray, Vector2.zero, 99f, (1<<9));
 				if(hit.collider != null) {
 					if(hit.collider.gameObject == shovelL || hit.collider.gameObject == shovelR) {
 						moveObj = hit.collider.gameObject;
@@ -73,7 +73,7 @@ public class ShovelController : MonoBehaviour {
 			Vector3 ray = gameCamera.ScreenToWorldPoint(Input.mousePosition);
 			// The dragged half snaps to the centre of the tile under the cursor; with no tile hit,
 			// it stays where it was.
-			hit = Physics2D.Raycast((Vector2)ray, Vector2.zero, 99f, (1<<8));
+			hit = Physics2D.Raycast(ray, Vector2.zero, 99f, (1<<8));
 			if(hit.collider != null) {
 				moveObj.transform.position = hit.collider.transform.position;
 			}
