@@ -1393,15 +1393,14 @@ public class GridController : MonoBehaviour {
 							Instantiate(upgradeParticles, item.transform.position, Quaternion.identity);
 						}
 						// When the kept tile was already advanced, its old drill fires before the
-						// upgrade shows. Direction 0 means none was set, so a random axis is
-						// picked.
+						// upgrade shows. When no direction was set, a random axis is picked.
 						if(grabbedType == Tile.UpgradeType.Advanced){
 							gameManager.CheckTargetTile("advanced");
 							for(int j = 0; j < _objToSave[0].transform.childCount; j++){
 								if(_objToSave[0].transform.GetChild(j).name == "advanceParticles(Clone)" && _objToSave[0].GetComponent<Tile>().upgradeType != Tile.UpgradeType.Advanced)
 									Destroy(_objToSave[0].transform.GetChild(j).gameObject);
 							}
-							if((int)advanceType == 0){
+							if(advanceType == Tile.AdvanceDirection.None){
 								int rand = Random.Range(0, 2);
 								if(rand == 0){
 									advanceType = Tile.AdvanceDirection.Horizontal;
@@ -3354,7 +3353,7 @@ public class GridController : MonoBehaviour {
 				Tile.AdvanceDirection advanceDir = _tiles[x, y].GetComponent<Tile>().advanceDirection;
 				
 				if(upgradeType == Tile.UpgradeType.Advanced)
-					if((int)advanceDir == 0){
+					if(advanceDir == Tile.AdvanceDirection.None){
 						int rand = Random.Range(0, 2);
 						if(rand == 0){
 							advanceDir = Tile.AdvanceDirection.Horizontal;
@@ -3509,7 +3508,7 @@ public class GridController : MonoBehaviour {
 		CheckBlocker(x, y);
 		Tile.AdvanceDirection dir = _tiles[x, y].GetComponent<Tile>().advanceDirection;
 		
-		if((int)dir == 0){
+		if(dir == Tile.AdvanceDirection.None){
 			int rand = Random.Range(0, 2);
 			if(rand == 0){
 				dir = Tile.AdvanceDirection.Horizontal;
@@ -3693,7 +3692,7 @@ public class GridController : MonoBehaviour {
 		_tiles[myX, myY].GetComponent<Tile>().SetSprite();
 		audioManager.PlaySFX(64, true, 3);
 		if(!isMultiplayer){
-			ac.ChangeSprite(myX, myY, 9, 0);
+			ac.ChangeSprite(myX, myY, (int)Tile.TileType.TNT, (int)Tile.UpgradeType.Regular);
 			ac.FlashTile(myX, myY);
 		}
 		_destroyer[myX, myY] = null;
@@ -3857,7 +3856,8 @@ public class GridController : MonoBehaviour {
 			RefreshClear();
 			int type = (int)_tiles[x, y].GetComponent<Tile>().tileType;
 			if(!isMultiplayer){
-				ac.ChangeSprite(x, y, type, 0);
+				ac.ChangeSprite(x, y, type, (int)Tile.UpgradeType.Regular);
+
 			}
 		}
 	}
