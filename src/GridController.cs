@@ -291,15 +291,16 @@ public class GridController : MonoBehaviour {
 		if(opalCount < opalTarget)
 			canSpawnOpal = true;
 
-		GameObject n = GameObject.FindGameObjectWithTag("Level");
+		GameObject level = GameObject.FindGameObjectWithTag("Level");
 		for (int i = 0; i < 9; i++){
 			for(int j = 0; j < 9; j++){
 				if(_tiles[i,j] != null){
 					if(_tiles[i,j].GetComponent<Tile>().tileType != Tile.TileType.Invisible){
-						Transform o = Instantiate(opalArrow, new Vector3(i, j-0.7f, -2), Quaternion.identity) as Transform;
+						Transform arrow = Instantiate(opalArrow, new Vector3(i, j-0.7f, -2), Quaternion.identity) as Transform;
 						// One opal arrow is placed under the lowest non-empty cell of each column,
 						// unless that cell is invisible. break stops at the first filled cell.
-						o.parent = n.transform;
+						arrow.parent = level.transform;
+
 					}
 					break;
 				}
@@ -323,8 +324,8 @@ public class GridController : MonoBehaviour {
 		// This counts moving tiles every frame, because many paths wait for movingCount to reach
 		// 0.
 		movingCount = 0;
-		GameObject[] movingTiles = GameObject.FindGameObjectsWithTag("Tile");
-		foreach (GameObject t in movingTiles) { if(t.GetComponent<Tile>().isMoving) {movingCount++;} }
+		GameObject[] allTiles = GameObject.FindGameObjectsWithTag("Tile");
+		foreach (GameObject t in allTiles) { if(t.GetComponent<Tile>().isMoving) {movingCount++;} }
 		
 		// This is a watchdog. When input stays closed with nothing moving and no effect running
 		// for over 300 frames, the board is rescanned and a drop forced, so play resumes.
@@ -1195,61 +1196,61 @@ public class GridController : MonoBehaviour {
 		Tile.AdvanceDirection advanceType = Tile.AdvanceDirection.Horizontal;
 		Tile.UpgradeType grabbedType = Tile.UpgradeType.Regular;
 		Tile.TileType origType = Tile.TileType.Random;
-		int tempNum = 0;
+		int matchSize = 0;
 		if(num > 2){
 			
 			//check for 5
 			if(num > 4){
 				if(CheckDir(5, 1, 0, x, y)){ //horizontal
-					tempNum = 5;
+					matchSize = 5;
 					horizCheck = true;
 					StartCoroutine(AddScore(matchFivePoints));
 					statController.total5match += 1;
 				}
 				else if (CheckDir(5, 0, 1, x, y)){ //vertical
-					tempNum = 5;
+					matchSize = 5;
 					vertCheck = true;
 					StartCoroutine(AddScore(matchFivePoints));
 					statController.total5match += 1;
 				}
 				else if(CheckL(x, y)){ //l
-					tempNum = 5;
+					matchSize = 5;
 					lMatch = true;
 					StartCoroutine(AddScore(matchTPoints));
 					statController.totalTruckMatch += 1;
 				}			
 				else if(CheckT(x, y)){ //t
-					tempNum = 5;
+					matchSize = 5;
 					tMatch = true;
 					StartCoroutine(AddScore(matchTPoints));
 					statController.totalTruckMatch += 1;
 				}
 				else if(CheckDir(4, 1, 0, x, y)){ //horizontal
-					tempNum = 4;
+					matchSize = 4;
 					horizCheck = true;
 					StartCoroutine(AddScore(matchFourPoints));
 					statController.total4match += 1;
 				}
 				else if (CheckDir(4, 0, 1, x, y)){ //vertical
-					tempNum = 4;
+					matchSize = 4;
 					vertCheck = true;
 					StartCoroutine(AddScore(matchFourPoints));
 					statController.total4match += 1;
 				}
 				else if(CheckSquare(x, y)){ //square
-					tempNum = 4;
+					matchSize = 4;
 					squareMatch = true;
 					StartCoroutine(AddScore(matchFourPoints));
 					statController.total4match += 1;
 				}
 				else if(CheckDir(3, 1, 0, x, y)){ //horizontal
-					tempNum = 3;
+					matchSize = 3;
 					horizCheck = true;
 					StartCoroutine(AddScore(matchThreePoints));
 					statController.total3match += 1;
 				}
 				else if (CheckDir(3, 0, 1, x, y)){ //vertical
-					tempNum = 3;
+					matchSize = 3;
 					vertCheck = true;
 					StartCoroutine(AddScore(matchThreePoints));
 					statController.total3match += 1;
@@ -1258,31 +1259,31 @@ public class GridController : MonoBehaviour {
 
 			//check for 4
 			else if(CheckDir(4, 1, 0, x, y)){ //horizontal
-				tempNum = 4;
+				matchSize = 4;
 				horizCheck = true;
 				StartCoroutine(AddScore(matchFourPoints));
 				statController.total4match += 1;
 			}
 			else if (CheckDir(4, 0, 1, x, y)){ //vertical
-				tempNum = 4;
+				matchSize = 4;
 				vertCheck = true;
 				StartCoroutine(AddScore(matchFourPoints));
 				statController.total4match += 1;
 			}
 			else if(CheckSquare(x, y)){ //square
-				tempNum = 4;
+				matchSize = 4;
 				squareMatch = true;
 				StartCoroutine(AddScore(matchFourPoints));
 				statController.total4match += 1;
 			}
 			else if(CheckDir(3, 1, 0, x, y)){ //horizontal
-				tempNum = 3;
+				matchSize = 3;
 				horizCheck = true;
 				StartCoroutine(AddScore(matchThreePoints));
 				statController.total3match += 1;
 			}
 			else if (CheckDir(3, 0, 1, x, y)){ //vertical
-				tempNum = 3;
+				matchSize = 3;
 				vertCheck = true;
 				StartCoroutine(AddScore(matchThreePoints));
 				statController.total3match += 1;
@@ -1290,7 +1291,7 @@ public class GridController : MonoBehaviour {
 		
 			// A line match turns the drill direction of advanced tiles in the holder across it: a
 			// horizontal match makes them vertical, and a vertical match makes them horizontal.
-			if(tempNum > 2)
+			if(matchSize > 2)
 				foreach(GameObject obj in holder)
 					if(obj.gameObject.GetComponent<Tile>().upgradeType == Tile.UpgradeType.Advanced)
 					{
@@ -1301,7 +1302,7 @@ public class GridController : MonoBehaviour {
 					}
 			
 			//Check if the current tiles contains a shiny
-			if(tempNum > 3){
+			if(matchSize > 3){
 				// For 4 or more, the swapped tile in the match is kept and upgraded. Without a
 				// swapped tile, as in a cascade, a random holder tile not inside a miner case is
 				// picked. When every holder tile sits in a miner case, none is kept.
@@ -1353,7 +1354,7 @@ public class GridController : MonoBehaviour {
 
 				// A 4-match gives the kept tile the Advanced upgrade. A 5-line turns it into
 				// plutonium. The z value 1 in _upgradedShiny marks the plutonium case.
-				switch (tempNum) {
+				switch (matchSize) {
 					case 4:
 						if(myAdvance == Tile.UpgradeType.Advanced){
 							advanceType = _objToSave[0].GetComponent<Tile>().advanceDirection;
@@ -1499,10 +1500,10 @@ public class GridController : MonoBehaviour {
 	
 	/// <summary>
 	/// CheckDir walks from each collected tile forward and then backward along (addX, addY),
-	/// counting tiles of the same type in a row. Reaching `checking` marks the run in the
+	/// counting tiles of the same type in a row. Reaching `runLength` marks the run in the
 	/// destroyer. For example, (4, 1, 0) needs four of a kind in a row horizontally.
 	/// </summary>
-	private bool CheckDir(int checking, int addX, int addY, int x, int y){
+	private bool CheckDir(int runLength, int addX, int addY, int x, int y){
 		int count;
 		foreach(GameObject obj in collector){
 			Tile.TileType type = obj.GetComponent<Tile>().tileType;
@@ -1545,7 +1546,7 @@ public class GridController : MonoBehaviour {
 				else{
 					break;
 				}
-			if(count >= checking){
+			if(count >= runLength){
 				collector.Clear();
 				foreach(GameObject item in holder){
 					AddToDestroyer((int)item.transform.position.x, (int)item.transform.position.y);
@@ -1868,14 +1869,14 @@ public class GridController : MonoBehaviour {
 						continue;
 
 					//horizontal +2
-					Tile.TileType horizHint1 = Tile.TileType.Invisible;
+					Tile.TileType pairType = Tile.TileType.Invisible;
 					if(x > 1){
 						if(_tiles[x-1,y] != null){
 							if(_tiles[x-1,y].GetComponent<Tile>().tileType == type){
 								if(x-2 > -1){
 									if(_tiles[x-2,y] != null){
-										horizHint1 = _tiles[x-2,y].GetComponent<Tile>().tileType;
-										if(horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Invisible && horizHint1 != Tile.TileType.Miner){
+										pairType = _tiles[x-2,y].GetComponent<Tile>().tileType;
+										if(pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Coal && pairType != Tile.TileType.Invisible && pairType != Tile.TileType.Miner){
 											if(y+1 < 9){
 												if(_tiles[x-2,y+1] != null){
 													if(_tiles[x-2,y+1].GetComponent<Tile>().tileType == type){
@@ -1923,8 +1924,8 @@ public class GridController : MonoBehaviour {
 							if(_tiles[x+1,y].GetComponent<Tile>().tileType == type){
 								if(x+2 < 9){
 									if(_tiles[x+2,y] != null){
-										horizHint1 = _tiles[x+2,y].GetComponent<Tile>().tileType;
-										if(horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Invisible && horizHint1 != Tile.TileType.Miner){
+										pairType = _tiles[x+2,y].GetComponent<Tile>().tileType;
+										if(pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Coal && pairType != Tile.TileType.Invisible && pairType != Tile.TileType.Miner){
 											if(y+1 < 9){
 												if(_tiles[x+2,y+1] != null){		
 													if(_tiles[x+2,y+1].GetComponent<Tile>().tileType == type){
@@ -1973,8 +1974,8 @@ public class GridController : MonoBehaviour {
 							if(_tiles[x,y+1].GetComponent<Tile>().tileType == type){
 								if(y+2 < 9){
 									if(_tiles[x,y+2] != null){
-										horizHint1 = _tiles[x,y+2].GetComponent<Tile>().tileType;
-										if(horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Invisible && horizHint1 != Tile.TileType.Miner){
+										pairType = _tiles[x,y+2].GetComponent<Tile>().tileType;
+										if(pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Coal && pairType != Tile.TileType.Invisible && pairType != Tile.TileType.Miner){
 											if(x+1 < 9){
 												if(_tiles[x+1,y+2] != null){
 													if(_tiles[x+1,y+2].GetComponent<Tile>().tileType == type){
@@ -2022,8 +2023,8 @@ public class GridController : MonoBehaviour {
 							if(_tiles[x,y-1].GetComponent<Tile>().tileType == type){
 								if(y-2 > -1){
 									if(_tiles[x,y-2] != null){
-										horizHint1 = _tiles[x,y-2].GetComponent<Tile>().tileType;
-										if(horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Invisible && horizHint1 != Tile.TileType.Miner){
+										pairType = _tiles[x,y-2].GetComponent<Tile>().tileType;
+										if(pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Coal && pairType != Tile.TileType.Invisible && pairType != Tile.TileType.Miner){
 											if(x+1 < 9){
 												if(_tiles[x+1,y-2] != null){
 													if(_tiles[x+1,y-2].GetComponent<Tile>().tileType == type){
@@ -2074,8 +2075,8 @@ public class GridController : MonoBehaviour {
 									if(_tiles[x-1,y+1] != null){
 										if(_tiles[x-1,y+1].GetComponent<Tile>().tileType == type){
 											if(_tiles[x-1,y] != null){
-												horizHint1 = _tiles[x-1,y].GetComponent<Tile>().tileType;
-												if(horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Miner && horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Invisible){
+												pairType = _tiles[x-1,y].GetComponent<Tile>().tileType;
+												if(pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Miner && pairType != Tile.TileType.Coal && pairType != Tile.TileType.Invisible){
 													hints++;
 													if(show){
 														hintTiles.Add(_tiles[x,y]);
@@ -2095,8 +2096,8 @@ public class GridController : MonoBehaviour {
 									if(_tiles[x+1,y+1] != null){
 										if(_tiles[x+1,y+1].GetComponent<Tile>().tileType == type){
 											if(_tiles[x+1,y] != null){
-												horizHint1 = _tiles[x+1,y].GetComponent<Tile>().tileType;
-												if(horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Miner && horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Invisible){
+												pairType = _tiles[x+1,y].GetComponent<Tile>().tileType;
+												if(pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Miner && pairType != Tile.TileType.Coal && pairType != Tile.TileType.Invisible){
 													hints++;
 													if(show){
 														hintTiles.Add(_tiles[x,y]);
@@ -2118,8 +2119,8 @@ public class GridController : MonoBehaviour {
 									if(_tiles[x+1,y+1] != null){
 										if(_tiles[x+1,y+1].GetComponent<Tile>().tileType == type){
 											if(_tiles[x,y+1] != null){
-												horizHint1 = _tiles[x,y+1].GetComponent<Tile>().tileType;
-												if(horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Miner && horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Invisible){
+												pairType = _tiles[x,y+1].GetComponent<Tile>().tileType;
+												if(pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Miner && pairType != Tile.TileType.Coal && pairType != Tile.TileType.Invisible){
 													hints++;
 													if(show){
 														hintTiles.Add(_tiles[x,y]);
@@ -2139,8 +2140,8 @@ public class GridController : MonoBehaviour {
 									if(_tiles[x+1,y-1] != null){
 										if(_tiles[x+1,y-1].GetComponent<Tile>().tileType == type){
 											if(_tiles[x,y-1] != null){
-												horizHint1 = _tiles[x,y-1].GetComponent<Tile>().tileType;
-												if(horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Miner && horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Invisible){
+												pairType = _tiles[x,y-1].GetComponent<Tile>().tileType;
+												if(pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Miner && pairType != Tile.TileType.Coal && pairType != Tile.TileType.Invisible){
 													hints++;
 													if(show){
 														hintTiles.Add(_tiles[x,y]);
@@ -2158,8 +2159,8 @@ public class GridController : MonoBehaviour {
 					// These cover shapes where a swap completes a 2x2 square.
 					if(x < 7){
 						if(_tiles[x+1,y] != null){
-							horizHint1 = _tiles[x+1,y].GetComponent<Tile>().tileType;
-							if(horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Invisible){
+							pairType = _tiles[x+1,y].GetComponent<Tile>().tileType;
+							if(pairType != Tile.TileType.Coal && pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Invisible){
 								if(_tiles[x+2,y] != null)
 									if(_tiles[x+2,y].GetComponent<Tile>().tileType == type){
 										if((y < 8 && _tiles[x+2,y+1] != null && _tiles[x+2,y+1].GetComponent<Tile>().tileType == type && _tiles[x+1,y+1] != null && _tiles[x+1,y+1].GetComponent<Tile>().tileType == type)
@@ -2177,8 +2178,8 @@ public class GridController : MonoBehaviour {
 					}
 					if(y < 7){
 						if(_tiles[x,y+1] != null){
-							horizHint1 = _tiles[x,y+1].GetComponent<Tile>().tileType;
-							if(horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Invisible && horizHint1 != Tile.TileType.Miner){
+							pairType = _tiles[x,y+1].GetComponent<Tile>().tileType;
+							if(pairType != Tile.TileType.Coal && pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Invisible && pairType != Tile.TileType.Miner){
 								if(_tiles[x,y+2] != null)
 									if(_tiles[x,y+2].GetComponent<Tile>().tileType == type){
 										if((x < 8 && _tiles[x+1,y+2] != null && _tiles[x+1,y+2].GetComponent<Tile>().tileType == type && _tiles[x+1,y+1] != null && _tiles[x+1,y+1].GetComponent<Tile>().tileType == type)
@@ -2196,8 +2197,8 @@ public class GridController : MonoBehaviour {
 					}
 					if(x > 1){
 						if(_tiles[x-1,y] != null){
-							horizHint1 = _tiles[x-1,y].GetComponent<Tile>().tileType;
-							if(horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Invisible && horizHint1 != Tile.TileType.Miner){
+							pairType = _tiles[x-1,y].GetComponent<Tile>().tileType;
+							if(pairType != Tile.TileType.Coal && pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Invisible && pairType != Tile.TileType.Miner){
 								if(_tiles[x-2,y] != null)
 									if(_tiles[x-2,y].GetComponent<Tile>().tileType == type){
 										if((y > 0 && _tiles[x-2,y-1] != null && _tiles[x-2,y-1].GetComponent<Tile>().tileType == type && _tiles[x-1,y-1] != null && _tiles[x-1,y-1].GetComponent<Tile>().tileType == type)
@@ -2215,8 +2216,8 @@ public class GridController : MonoBehaviour {
 					}
 					if(y > 1){
 						if(_tiles[x,y-1] != null){
-							horizHint1 = _tiles[x,y-1].GetComponent<Tile>().tileType;
-							if(horizHint1 != Tile.TileType.Coal && horizHint1 != Tile.TileType.Dirt && horizHint1 != Tile.TileType.Invisible && horizHint1 != Tile.TileType.Miner){
+							pairType = _tiles[x,y-1].GetComponent<Tile>().tileType;
+							if(pairType != Tile.TileType.Coal && pairType != Tile.TileType.Dirt && pairType != Tile.TileType.Invisible && pairType != Tile.TileType.Miner){
 								if(_tiles[x,y-2] != null)
 									if(_tiles[x,y-2].GetComponent<Tile>().tileType == type){
 										if((x < 8 && _tiles[x+1,y-2] != null && _tiles[x+1,y-2].GetComponent<Tile>().tileType == type && _tiles[x+1,y-1] != null && _tiles[x+1,y-1].GetComponent<Tile>().tileType == type)
@@ -2235,9 +2236,9 @@ public class GridController : MonoBehaviour {
 				}
 			}
 		}
-		// moveAdvance is true when at least one normal match exists. Then the picked hint avoids
+		// hasPlainMove is true when at least one normal match exists. Then the picked hint avoids
 		// bonus swaps, so players are shown plain moves first.
-		bool moveAdvance = false;
+		bool hasPlainMove = false;
 		if(hints > 0){
 			if(!isAI){
 				for(int i = 0; i < hintTiles.Count; i++){
@@ -2246,7 +2247,7 @@ public class GridController : MonoBehaviour {
 						if(hintType == Tile.TileType.TNT || hintType == Tile.TileType.Survey || (hintType == Tile.TileType.Plutonium && hintTiles[i].GetComponent<Tile>().upgradeType == Tile.UpgradeType.Advanced))
 							hintPriority[i] = 1;
 						if(hintPriority[i] == 0)
-							moveAdvance = true;
+							hasPlainMove = true;
 					}
 				}
 			}
@@ -2271,7 +2272,7 @@ public class GridController : MonoBehaviour {
 					}
 			}
 		}
-		if(!moveAdvance && show && !isAI){
+		if(!hasPlainMove && show && !isAI){
 			Debug.Log("Only bonus matches exist");
 		}
 
@@ -2292,7 +2293,7 @@ public class GridController : MonoBehaviour {
 				int rand = Random.Range(0, hintTiles.Count);
 				// This loop ends only while an entry of priority 0 is left; the removals above can
 				// take away every plain hint.
-				if(moveAdvance && hintPriority.Contains(0))
+				if(hasPlainMove && hintPriority.Contains(0))
 					while(hintPriority[rand] == 1)
 						rand = Random.Range(0, hintTiles.Count);
 				hintObject = hintTiles[rand];
@@ -3263,18 +3264,18 @@ public class GridController : MonoBehaviour {
 				gameManager.UpdateLimit();
 				int ranX = Random.Range(0,9);
 				int ranY = Random.Range(0,9);
-				Tile.TileType ranZ = Tile.TileType.Invisible;
+				Tile.TileType ranType = Tile.TileType.Invisible;
 				if(_tiles[ranX, ranY] != null){
-					ranZ = _tiles[ranX, ranY].GetComponent<Tile>().tileType;
+					ranType = _tiles[ranX, ranY].GetComponent<Tile>().tileType;
 				}
-				while(_tiles[ranX, ranY] == null || ranZ == Tile.TileType.Survey || ranZ == Tile.TileType.Coal || ranZ == Tile.TileType.Dirt || ranZ == Tile.TileType.Invisible || ranZ == Tile.TileType.Miner || ranZ == Tile.TileType.TNT || _tiles[ranX, ranY].GetComponent<Tile>().upgradeType == Tile.UpgradeType.Advanced){
+				while(_tiles[ranX, ranY] == null || ranType == Tile.TileType.Survey || ranType == Tile.TileType.Coal || ranType == Tile.TileType.Dirt || ranType == Tile.TileType.Invisible || ranType == Tile.TileType.Miner || ranType == Tile.TileType.TNT || _tiles[ranX, ranY].GetComponent<Tile>().upgradeType == Tile.UpgradeType.Advanced){
 					ranX = Random.Range(0,9);
 					ranY = Random.Range(0,9);
 					if(_tiles[ranX, ranY] != null){
-						ranZ = _tiles[ranX, ranY].GetComponent<Tile>().tileType;
+						ranType = _tiles[ranX, ranY].GetComponent<Tile>().tileType;
 					}
 					else
-						ranZ = Tile.TileType.Invisible;
+						ranType = Tile.TileType.Invisible;
 				}
 
 				int myType = Random.Range(0, 4);
@@ -3620,18 +3621,18 @@ public class GridController : MonoBehaviour {
 	
 	IEnumerator ExplodeAllTNT(){
 		yield return new WaitForSeconds(0.2f);
-		List<GameObject> sodaTiles = new List<GameObject>();
+		List<GameObject> tntList = new List<GameObject>();
 		for(int x = 0; x < 9; x++){
 			for(int y = 0; y < 9; y++){
 				if(_tiles[x, y] != null)
 					if(_tiles[x, y].GetComponent<Tile>().tileType == Tile.TileType.TNT){
-						sodaTiles.Add(_tiles[x, y]);
+						tntList.Add(_tiles[x, y]);
 					}
 			}
 		}
 		
 		audioManager.PlaySFX(28, true, 2);
-		foreach(GameObject obj in sodaTiles){
+		foreach(GameObject obj in tntList){
 			DestroyTile((int)obj.transform.position.x, (int)obj.transform.position.y, true);
 		}
 	}
