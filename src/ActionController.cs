@@ -443,7 +443,6 @@ public class ActionController : MonoBehaviour
 			currentAction++;
 			Tile.MinerLetter letter = (Tile.MinerLetter)actions[currentAction];
 			mpTiles[upX, upY].GetComponent<Tile>().tileType = upType;
-
 			mpTiles[upX, upY].GetComponent<Tile>().minerLetter = letter;
 			mpTiles[upX, upY].GetComponent<Tile>().SetSprite();
 			currentAction++;

@@ -409,7 +409,6 @@ public class GameManager : MonoBehaviour
 			limitText.GetComponent<TextMesh>().text = "Moves: " + limit;
 		else
 			limitText.GetComponent<TextMesh>().text = "Time: " + limit + "s";
-
 	}
 	
 	// Check to see if the game has finished depending on the limit (moves or time)

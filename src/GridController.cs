@@ -300,7 +300,6 @@ public class GridController : MonoBehaviour {
 						// One opal arrow is placed under the lowest non-empty cell of each column,
 						// unless that cell is invisible. break stops at the first filled cell.
 						arrow.parent = level.transform;
-
 					}
 					break;
 				}
@@ -3858,7 +3857,6 @@ public class GridController : MonoBehaviour {
 			int type = (int)_tiles[x, y].GetComponent<Tile>().tileType;
 			if(!isMultiplayer){
 				ac.ChangeSprite(x, y, type, (int)Tile.UpgradeType.Regular);
-
 			}
 		}
 	}
@@ -4123,7 +4121,6 @@ public class GridController : MonoBehaviour {
 	IEnumerator AddScore(int amount){
 		if(myScore == 0){
 			myScoreObject = NGUITools.AddChild(GameObject.FindWithTag("MenuManager").transform.FindChild("Anchor - Center").gameObject, popupScore);
-
 		}
 		myScore += (amount * boostMulti);
 		yield return null;

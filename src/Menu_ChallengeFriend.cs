@@ -96,7 +96,6 @@ public class Menu_ChallengeFriend : MonoBehaviour {
 
 		//determine if player has any friends
 		if(myFacebook.facebookFriends.Count > 0)
-
 		{
 			StartCoroutine(UpdateFriendsScreen());
 		}

@@ -385,7 +385,6 @@ public class Menu_LevelInfo : MonoBehaviour
 	private void SpawnSpark(Transform star)
 	{
 		Instantiate(Resources.Load("Menus/Star Spark"), star.position, star.rotation);
-
 	}
 
 	

@@ -177,7 +177,6 @@ public class Menu_LevelPassed : MonoBehaviour
 	private void SpawnSpark(Transform star)
 	{
 		Instantiate(Resources.Load("Menus/Star Spark"), star.position, star.rotation);
-
 	}
 	
 	private void UpdateScore(int value)

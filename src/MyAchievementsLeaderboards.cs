@@ -206,7 +206,6 @@ public class MyAchievementsLeaderboards : MonoBehaviour
 			//1. Top Scorers!
 
 			SA_Singleton<GooglePlayManager>.instance.SubmitScoreById("LEADERBOARD_ID_TOP_SCORERS", statController.bestScore);
-
 		}
 	}
 }

@@ -249,7 +249,6 @@ public class MyParse : MonoBehaviour
 			MemoryStream mStream = new MemoryStream (request.bytes);
 			Game tempGame = binaryFormatter.Deserialize (mStream) as Game;
 			SaveFile.savedGame = tempGame;
-
 			Debug.Log ("****GAME RECIEVED AND IS READY TO PLAY****");
 			challengeLoaded = true;
 		} else {
