@@ -655,7 +655,7 @@ public class GameManager : MonoBehaviour
 	public void AssignBoost(string boostName)
 	{
 		// Checks that a boost slot is empty
-		bool test = false;
+		bool hasFreeSlot = false;
 		
 		// The first loop only checks for a free slot; when all three are full the call does
 		// nothing and no boost is taken from the player.
@@ -663,12 +663,12 @@ public class GameManager : MonoBehaviour
 		{
 			if(activeBoosts[i] == null)
 			{
-				test = true;
+				hasFreeSlot = true;
 				break;
 			}
 		}
 		
-		if(test == true)
+		if(hasFreeSlot == true)
 		{
 			for(int i = 0; i < activeBoosts.Length; i++)
 			{

@@ -57,15 +57,15 @@ public class InputController : MonoBehaviour
 					Tile.TileType type = hit.collider.GetComponent<Tile>().tileType;
 					// Grid indices come from truncating world positions, so tiles must sit on
 					// integer coordinates matching their cell.
-					int defX = (int)hit.collider.transform.position.x;
-					int defY = (int)hit.collider.transform.position.y;
+					int tileX = (int)hit.collider.transform.position.x;
+					int tileY = (int)hit.collider.transform.position.y;
 					if (type != Tile.TileType.Invisible &&
 						type != Tile.TileType.Miner &&
 						type != Tile.TileType.Survey &&
 						type != Tile.TileType.Opal) {
 						// Only TNT is barred from cased miner cells, dirt and coal; other boosts
 						// skip this check.
-						if (boostName != "tnt" || (gridController._minerCases[defX, defY] == null && type != Tile.TileType.Dirt && type != Tile.TileType.Coal)) {
+						if (boostName != "tnt" || (gridController._minerCases[tileX, tileY] == null && type != Tile.TileType.Dirt && type != Tile.TileType.Coal)) {
 							// Dont allow interaction if game over
 							if (!gridController.gameOver) {
 								UseBoost((int)hit.collider.transform.position.x, (int)hit.collider.transform.position.y);
@@ -81,9 +81,9 @@ public class InputController : MonoBehaviour
 				if (!gridController.isTutorial) {
 					// Every press outside the tutorial clears shown hint particles and restarts
 					// the hint timer.
-					GameObject[] gems = GameObject.FindGameObjectsWithTag ("HintParticles");
-					foreach (GameObject gem in gems) {
-						Destroy(gem);
+					GameObject[] hintParticles = GameObject.FindGameObjectsWithTag ("HintParticles");
+					foreach (GameObject particle in hintParticles) {
+						Destroy(particle);
 					}
 					gridController.HintTimer();
 				}

@@ -46,10 +46,10 @@ public class ShovelParticle : MonoBehaviour {
 		y = (int)transform.position.y;
 
 		// Two particles on the same cell both count as invalid.
-		GameObject[] gems2 = GameObject.FindGameObjectsWithTag ("ShovelParticle");
-		foreach (GameObject gem in gems2) {
-			if(gem != gameObject) {
-				if(gem.transform.position == transform.position) {
+		GameObject[] particles = GameObject.FindGameObjectsWithTag ("ShovelParticle");
+		foreach (GameObject particle in particles) {
+			if(particle != gameObject) {
+				if(particle.transform.position == transform.position) {
 					return false;
 				}
 			}

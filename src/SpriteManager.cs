@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 public class SpriteManager : MonoBehaviour {
 	private Sprite goldRough;
@@ -28,7 +27,6 @@ public class SpriteManager : MonoBehaviour {
 	public Sprite pTruck;
 	public Material spriteMaterial;
 	public RuntimeAnimatorController plutoniumTruck;
-	private static Dictionary<string,int> tk;
 	void Awake () {
 		LoadSprites();
 	

@@ -142,9 +142,9 @@ public class Tile : MonoBehaviour {
 				// Lerp fraction is elapsed * speed / distance: a move of 10 at speed 30 ends after
 				// 1/3 s. Lerp clamps at 1, so the tile settles on _endPos. A zero-length move
 				// never gets here, so distance is never 0 in this division.
-				float timeDifference = (Time.time - startTime) * mySpeed;
-				float distCovered = (timeDifference) / distance;
-				transform.position = Vector3.Lerp(_startPos, _endPos, distCovered);
+				float distCovered = (Time.time - startTime) * mySpeed;
+				float fracJourney = distCovered / distance;
+				transform.position = Vector3.Lerp(_startPos, _endPos, fracJourney);
 			}
 			else if(secondMove) {
 				_startPos = secondStart;
