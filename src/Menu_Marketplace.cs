@@ -48,7 +48,7 @@ public class Menu_Marketplace : MonoBehaviour
 	public GameObject centerSelectIn;
 	public GameObject centerSelectOut;
 
-	bool alreadyLoadedcoins;
+	bool alreadyLoadedCoins;
 	bool alreadyLoadedLives;
 	bool alreadyLoadedBoosts;
 
@@ -294,7 +294,7 @@ public class Menu_Marketplace : MonoBehaviour
 
 			if (myIap.StoreLoadedSuccessfully())
 			{
-				if(!alreadyLoadedcoins)
+				if(!alreadyLoadedCoins)
 				{
 					// WAIT TILL LOCAL SIDE IS SETUP READ STUFF
 					while (!myIap.PackInfoSetup())
@@ -364,7 +364,7 @@ public class Menu_Marketplace : MonoBehaviour
 						}
 					}
 
-					alreadyLoadedcoins = true;
+					alreadyLoadedCoins = true;
 				}
 
 				screenCoins.transform.FindChild("Header").SetAsFirstSibling();
@@ -892,7 +892,7 @@ public class Menu_Marketplace : MonoBehaviour
 		UpdateCurrentCoinsLives();
 
 		// Reopening the tab rebuilds the visible state; coin packs are not duplicated because
-		// alreadyLoadedcoins stays set.
+		// alreadyLoadedCoins stays set.
 		TabClick(lastScreen);
 	}
 
@@ -947,7 +947,7 @@ public class Menu_Marketplace : MonoBehaviour
 
 	int SetupDailyDeals(LocalDailyPacks.RewardType rewardType)
 	{
-		int _dailyToUse;
+		int dailyDealID;
 
 		// Lives and coins keep their own day stamps, so drawing one category's deal does not mark
 		// the day as drawn for the others.
@@ -961,8 +961,8 @@ public class Menu_Marketplace : MonoBehaviour
 		// never requested from this screen, and on a later visit it returns 0.
 		if (CustomTime.NewDay(lastDayPlayed))
 		{
+			int livesCount = 0;
 			int coinCount = 0;
-			int coinCount2 = 0;
 			int boostCount = 0;
 
 			if (rewardType == LocalDailyPacks.RewardType.Coins || rewardType == LocalDailyPacks.RewardType.Lives)
@@ -971,11 +971,11 @@ public class Menu_Marketplace : MonoBehaviour
 				{
 					if (localDailyPacks[i].rewardType == LocalDailyPacks.RewardType.Lives)
 					{
-						coinCount++;
+						livesCount++;
 					}
 					else if (localDailyPacks[i].rewardType == LocalDailyPacks.RewardType.Coins)
 					{
-						coinCount2++;
+						coinCount++;
 					}
 				}
 			}
@@ -992,14 +992,14 @@ public class Menu_Marketplace : MonoBehaviour
 
 			// Only the array for the requested category gets a nonzero count from the loops above,
 			// so the other two stay empty and are never filled.
-			LocalDailyPacks[] coinPacks = new LocalDailyPacks[coinCount];
+			LocalDailyPacks[] livesPacks = new LocalDailyPacks[livesCount];
 
-			LocalDailyPacks[] coinPacks2 = new LocalDailyPacks[coinCount2];
+			LocalDailyPacks[] coinPacks = new LocalDailyPacks[coinCount];
 
 			LocalDailyPacks[] boostPacks = new LocalDailyPacks[boostCount];
 
+			livesCount = 0;
 			coinCount = 0;
-			coinCount2 = 0;
 			boostCount = 0;
 
 			//	SETUP STREAMLINED PACK ARRAYS
@@ -1010,13 +1010,13 @@ public class Menu_Marketplace : MonoBehaviour
 				// other would overrun or leave null slots.
 				if (localDailyPacks[i].rewardType == LocalDailyPacks.RewardType.Coins && rewardType == LocalDailyPacks.RewardType.Coins)
 				{
-					coinPacks2.SetValue(localDailyPacks[i], coinCount2);
-					coinCount2++;
+					coinPacks.SetValue(localDailyPacks[i], coinCount);
+					coinCount++;
 				}
 				else if (localDailyPacks[i].rewardType == LocalDailyPacks.RewardType.Lives && rewardType == LocalDailyPacks.RewardType.Lives)
 				{
-					coinPacks.SetValue(localDailyPacks[i], coinCount);
-					coinCount++;
+					livesPacks.SetValue(localDailyPacks[i], livesCount);
+					livesCount++;
 				}
 				else if (localDailyPacks[i].rewardType != LocalDailyPacks.RewardType.Coins && localDailyPacks[i].rewardType != LocalDailyPacks.RewardType.Lives && rewardType != LocalDailyPacks.RewardType.Coins && rewardType != LocalDailyPacks.RewardType.Lives)
 				{
@@ -1026,31 +1026,31 @@ public class Menu_Marketplace : MonoBehaviour
 			}
 
 			//	PICK A RANDOM PACK FROM EACH ARRAY BASED ON REWARD TYPE
-			if (coinPacks2.Length > 0 && rewardType == LocalDailyPacks.RewardType.Coins)
+			if (coinPacks.Length > 0 && rewardType == LocalDailyPacks.RewardType.Coins)
 			{
 				// Random.Range with int bounds excludes the upper bound, so with 4 packs the index
 				// is 0 to 3.
-				int serverID = coinPacks2[Random.Range(0, coinPacks2.Length)].ID;
-				UnityEngine.PlayerPrefs.SetString("dailyDealToUse_Coins", serverID.ToString());
-				_dailyToUse = serverID;
-			}
-			else if (coinPacks.Length > 0 && rewardType == LocalDailyPacks.RewardType.Lives)
-			{
 				int serverID = coinPacks[Random.Range(0, coinPacks.Length)].ID;
+				UnityEngine.PlayerPrefs.SetString("dailyDealToUse_Coins", serverID.ToString());
+				dailyDealID = serverID;
+			}
+			else if (livesPacks.Length > 0 && rewardType == LocalDailyPacks.RewardType.Lives)
+			{
+				int serverID = livesPacks[Random.Range(0, livesPacks.Length)].ID;
 				UnityEngine.PlayerPrefs.SetString("dailyDealToUse_Lives", serverID.ToString());
-				_dailyToUse = serverID;
+				dailyDealID = serverID;
 			}
 			else if (boostPacks.Length > 0 && rewardType != LocalDailyPacks.RewardType.Coins && rewardType != LocalDailyPacks.RewardType.Lives)
 			{
 				int serverID = boostPacks[Random.Range(0, boostPacks.Length)].ID;
 				UnityEngine.PlayerPrefs.SetString("dailyDealToUse_Boosts", serverID.ToString());
-				_dailyToUse = serverID;
+				dailyDealID = serverID;
 			}
 			else
 			{
 				// 0 is returned when the requested category has no packs; the callers then match
 				// no local pack, unless one has ID 0, and add no daily deal.
-				_dailyToUse = 0;
+				dailyDealID = 0;
 			}
 		}
 		else
@@ -1059,20 +1059,20 @@ public class Menu_Marketplace : MonoBehaviour
 			{
 				// The fallback strings are used only when no deal has been stored yet; int.Parse
 				// throws if the stored value is not a whole number.
-				_dailyToUse = int.Parse(PlayerPrefs.GetString("dailyDealToUse_Boosts", "100"));
+				dailyDealID = int.Parse(PlayerPrefs.GetString("dailyDealToUse_Boosts", "100"));
 			}
 			else if (rewardType == LocalDailyPacks.RewardType.Lives)
 			{
-				_dailyToUse = int.Parse(PlayerPrefs.GetString("dailyDealToUse_Lives", "105"));
+				dailyDealID = int.Parse(PlayerPrefs.GetString("dailyDealToUse_Lives", "105"));
 			}
 			else
 			{
-				_dailyToUse = 0;
+				dailyDealID = 0;
 			}
 		}
 
 		UnityEngine.PlayerPrefs.SetString(dayKey, System.DateTime.Today.ToString());
 
-		return _dailyToUse;
+		return dailyDealID;
 	}
 }

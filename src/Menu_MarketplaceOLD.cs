@@ -27,7 +27,7 @@ public class Menu_MarketplaceOLD : MonoBehaviour
     Transform dropdown;
     float dropdownPosY;
     Transform closeIcon;
-    public GameObject centeredObjectTemp;
+    public GameObject lastCenteredObject;
 
     void Start()
     {
@@ -56,7 +56,7 @@ public class Menu_MarketplaceOLD : MonoBehaviour
     {
         // Cleared so the first centring on the new screen always rewrites the purchase label, even
         // when the new pack has the same name as the old one.
-        centeredObjectTemp = null;
+        lastCenteredObject = null;
 
         foreach (Transform child in tabs.transform)
         {
@@ -153,18 +153,18 @@ public class Menu_MarketplaceOLD : MonoBehaviour
     /// </summary>
     void ChildCentered(GameObject centeredObject)
     {
-        if(centeredObjectTemp == null && centeredObject != null)
+        if(lastCenteredObject == null && centeredObject != null)
         {
-            centeredObjectTemp = centeredObject;
+            lastCenteredObject = centeredObject;
             purchaseLabel.text = centeredObject.GetComponent<PackDetails>().details.name;
         }
 
-        // The first block has already set centeredObjectTemp whenever centeredObject is non-null,
+        // The first block has already set lastCenteredObject whenever centeredObject is non-null,
         // so the name lookup below has a value to compare against.
         if(centeredObject != null)
-            if(centeredObject.name != centeredObjectTemp.name)
+            if(centeredObject.name != lastCenteredObject.name)
             {
-                centeredObjectTemp = centeredObject;
+                lastCenteredObject = centeredObject;
                 purchaseLabel.text = centeredObject.GetComponent<PackDetails>().details.name;
             }
     }

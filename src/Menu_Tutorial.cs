@@ -24,7 +24,7 @@ public class Menu_Tutorial : MonoBehaviour
     float dropdownPosY;
     Transform closeIcon;
     AudioManager audioManager;
-    GameObject ps;
+    GameObject scorePopUp;
 
     // Use this for initialization
     void Start()
@@ -43,10 +43,10 @@ public class Menu_Tutorial : MonoBehaviour
     {
         GameObject.FindWithTag("GameCamera").GetComponent<InputController>().canInput = false;
 
-        ps = GameObject.FindWithTag("ScorePopUp");
+        scorePopUp = GameObject.FindWithTag("ScorePopUp");
 
-        if(ps != null)
-            ps.SetActive(false);
+        if(scorePopUp != null)
+            scorePopUp.SetActive(false);
 
         TweenAlpha.Begin(shadow, 1f, 1f);
         menuManager.ShowMenu(gears, dropdown, closeIcon, dropdownPosY, bShowClose);
@@ -67,8 +67,8 @@ public class Menu_Tutorial : MonoBehaviour
 
     public void HideMenu(string menu)
     {
-        if (ps != null)
-            ps.SetActive(true);
+        if (scorePopUp != null)
+            scorePopUp.SetActive(true);
 
         // Time is restored before the hide tween runs, and input is re-enabled once the hide has
         // started.
