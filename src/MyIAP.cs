@@ -20,7 +20,7 @@ public class MyIAP : MonoBehaviour {
 
 		AndroidInAppPurchaseManager.ActionBillingSetupFinished += OnInitComplete;
 		AndroidInAppPurchaseManager.ActionProductPurchased += OnTransactionComplete;
-		AndroidInAppPurchaseManager.ActionRetrieveProducsFinished += OnRetrieveProductsFinised;
+		AndroidInAppPurchaseManager.ActionRetrieveProducsFinished += OnRetrieveProductsFinished;
 		AndroidInAppPurchaseManager.ActionProductConsumed += OnProductConsumed;
 
 		LoadStore ();
@@ -29,7 +29,7 @@ public class MyIAP : MonoBehaviour {
 	void OnDisable () {
 		AndroidInAppPurchaseManager.ActionBillingSetupFinished -= OnInitComplete;
 		AndroidInAppPurchaseManager.ActionProductPurchased -= OnTransactionComplete;
-		AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetrieveProductsFinised;
+		AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetrieveProductsFinished;
 		AndroidInAppPurchaseManager.ActionProductConsumed -= OnProductConsumed;
 	}
 
@@ -58,7 +58,7 @@ public class MyIAP : MonoBehaviour {
 		return (AndroidInAppPurchaseManager.instance.IsInventoryLoaded);
 	}
 
-	void OnRetrieveProductsFinised(BillingResult result) {
+	void OnRetrieveProductsFinished(BillingResult result) {
 		
 		if(result.isSuccess) {
 			
