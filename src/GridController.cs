@@ -215,7 +215,7 @@ public class GridController : MonoBehaviour {
 
 		yield return null;
 
-		//Save moves
+		//Save the grid
 		if(!isMultiplayer){
 			for (int x = 0; x < 9; x++){
 				for (int y = 0; y < 9; y++){
@@ -416,7 +416,7 @@ public class GridController : MonoBehaviour {
 		tntTiles.Clear();
 		ClearDestroyer();
 
-		//Remove tiles
+		//Reset tiles
 		foreach(GameObject tile in _tiles){
 			if(tile != null){
 				// Every tile is made killable again, undoing canDie = false from the last pass's
@@ -1333,7 +1333,7 @@ public class GridController : MonoBehaviour {
 				}
 			}
 			
-			//Downgrade the shinies
+			//Turn the kept tile into a truck
 			if((tMatch || lMatch) && _objToSave.Count > 0){
 				if(_objToSave[0].GetComponent<Tile>().upgradeType == Tile.UpgradeType.Advanced){
 					advanceType = _objToSave[0].GetComponent<Tile>().advanceDirection;
@@ -3561,7 +3561,7 @@ public class GridController : MonoBehaviour {
 	
 	/// <summary>
 	/// This overload takes the direction explicitly, because the tile may already have been changed
-	/// or removed. Plutonium doubles into three rows or columns, and usePlutonium is consumed so
+	/// or removed. Plutonium widens it to three rows or columns, and usePlutonium is consumed so
 	/// only one drill is boosted.
 	/// </summary>
 	private void UseAdvance(int x, int y, Tile.AdvanceDirection dir){
@@ -3636,7 +3636,7 @@ public class GridController : MonoBehaviour {
 		}
 	}
 
-	//Find TNT with another color and upgrade it to TNT
+	//Collect the matched neighbours of another colour as TNT candidates
 	void CheckTNT(int x, int y){
 		if(_tiles[x, y] != null)
 			for(int newX = x-1; newX <= x+1; newX++){

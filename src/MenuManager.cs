@@ -240,8 +240,8 @@ public class MenuManager : MonoBehaviour {
 		temp.name = menuName;
 		yield return new WaitForEndOfFrame();
 
-		// Destroying the current menu also removes this coroutine if it was started from that
-		// menu's own component, so steps after this point run only when started from the manager.
+		// Destroy takes effect at the end of the frame, so the steps below run even when this
+		// coroutine was started from the current menu's own component.
 		Destroy(currentMenu);
 		Destroy(secondaryMenu);
 		currentMenu = temp;

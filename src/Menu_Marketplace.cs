@@ -190,8 +190,7 @@ public class Menu_Marketplace : MonoBehaviour
 			)
 		);
 
-		// The string form of StartCoroutine is required so the matching StopCoroutine above can
-		// stop it.
+		// The handle is kept so that the StopCoroutine above can stop it.
 		showScreenCoroutine = StartCoroutine("ShowScreen", tab);
 	}
 
@@ -587,7 +586,7 @@ public class Menu_Marketplace : MonoBehaviour
 			{
 				// Cost is read back from the label text, so the label must hold digits followed by
 				// " COINS" or nothing; any other text makes int.Parse throw. The button is enabled
-				// when the cost equals the coin count exactly.
+				// when the cost is at most the coin count.
 				if (int.Parse(itemSelected.transform.FindChild("Cost").FindChild("Label").GetComponent<UILabel>().text.Replace(" COINS", string.Empty)) > playerData.coins)
 				{
 					purchaseButton.isEnabled = false;
