@@ -45,9 +45,9 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 	// Lists the added products found in the catalogue.
 	public void retrieveProducDetails()
 	{
-		List<AndroidProduct> catalogue = JsonSerializer.Deserialize<List<AndroidProduct>>(File.ReadAllText(ServiceFolder.Shipped("AndroidNative/catalogue.json")), jsonOptions);
+		List<GoogleProductTemplate> catalogue = JsonSerializer.Deserialize<List<GoogleProductTemplate>>(File.ReadAllText(ServiceFolder.Shipped("AndroidNative/catalogue.json")), jsonOptions);
 		inventory = new AndroidInventory();
-		foreach (AndroidProduct product in catalogue)
+		foreach (GoogleProductTemplate product in catalogue)
 		{
 			if (skus.Contains(product.SKU))
 			{
@@ -73,7 +73,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 		order["productId"] = SKU;
 		order["purchaseTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 		order["purchaseState"] = 0;
-		AndroidPurchase bought = new AndroidPurchase();
+		GooglePurchaseTemplate bought = new GooglePurchaseTemplate();
 		bought.SKU = SKU;
 		bought.originalJson = JsonSerializer.Serialize(order);
 		bought.signature = "unsigned";
@@ -102,7 +102,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 
 	public void consume(string SKU)
 	{
-		AndroidPurchase owned = inventory.purchases.Find(p => p.SKU == SKU);
+		GooglePurchaseTemplate owned = inventory.purchases.Find(p => p.SKU == SKU);
 		if (owned == null)
 		{
 			Raise(ActionProductConsumed, new BillingResult(BillingResult.ERROR, SKU + " is not owned"));

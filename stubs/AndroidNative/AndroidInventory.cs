@@ -1,7 +1,7 @@
 // Stand-in for the Android Native plugin's billing inventory, products and purchases (Google Play billing is absent).
 using System.Collections.Generic;
 
-public class AndroidProduct
+public class GoogleProductTemplate
 {
 	public string SKU;
 	public string title;
@@ -10,7 +10,7 @@ public class AndroidProduct
 	public string priceAmountMicros;
 }
 
-public class AndroidPurchase
+public class GooglePurchaseTemplate
 {
 	public string SKU;
 	public string originalJson;
@@ -19,11 +19,11 @@ public class AndroidPurchase
 
 public class AndroidInventory
 {
-	public List<AndroidProduct> products = new List<AndroidProduct>();
-	internal List<AndroidPurchase> purchases = new List<AndroidPurchase>();
+	public List<GoogleProductTemplate> products = new List<GoogleProductTemplate>();
+	internal List<GooglePurchaseTemplate> purchases = new List<GooglePurchaseTemplate>();
 
 	// Null for a product that the store did not list.
-	public AndroidProduct GetProductDetails(string SKU)
+	public GoogleProductTemplate GetProductDetails(string SKU)
 	{
 		return products.Find(p => p.SKU == SKU);
 	}

@@ -8,9 +8,9 @@ public class BillingResult
 	public int response;
 	public string message;
 	// The purchase concerned, or null.
-	public AndroidPurchase purchase;
+	public GooglePurchaseTemplate purchase;
 
-	public BillingResult(int response, string message, AndroidPurchase purchase = null)
+	public BillingResult(int response, string message, GooglePurchaseTemplate purchase = null)
 	{
 		this.response = response;
 		this.message = message;

@@ -167,7 +167,7 @@ namespace UnityEngine
 
 	internal static class Placeholder
 	{
-		// A blank 1x1 PNG.
+		// A blank 1x1 PNG: placeholder art and every Facebook profile picture.
 		public static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 	}
 }
