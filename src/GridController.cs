@@ -538,7 +538,6 @@ public class GridController : MonoBehaviour {
 					StartCoroutine("DropTiles", true);
 			ClearDestroyer();
 			chain++;
-			float pitch =.9f + chain * .1f;
 		}
 		else{
 			StartCoroutine("ShowScore");
@@ -2690,7 +2689,6 @@ public class GridController : MonoBehaviour {
 					}
 					else{
 						audioManager.PlaySFX(39, true);
-						int health = obj.GetComponent<MinerCase>().health;
 					}
 				}
 			}
@@ -3319,7 +3317,6 @@ public class GridController : MonoBehaviour {
 			if(advanceCount > 0){
 				audioManager.PlaySFX(33, true, 1);
 			}
-			float pitch =.9f + chain * .1f;
 			yield return new WaitForSeconds(0.1f);
 			poppingRandom = false;
 		}
@@ -3331,8 +3328,6 @@ public class GridController : MonoBehaviour {
 	public GameObject clown;
 	
 	IEnumerator Clown(){
-		float delay = 0.1f;
-		
 		clown.GetComponent<SpriteRenderer>().enabled = true;
 		yield return new WaitForSeconds(0.05f);
 		clown.GetComponent<SpriteRenderer>().enabled = false;
@@ -3807,7 +3802,6 @@ public class GridController : MonoBehaviour {
 		if(!moreTNT){
 			if(fromInput){
 				chain++;
-				float pitch =.9f + chain * .1f;
 			}
 			explodingTNT = false;
 			// Setting usedAdvance gives the drop after a blast the longer wait.
