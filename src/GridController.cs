@@ -1179,11 +1179,11 @@ public class GridController : MonoBehaviour {
 	private void ClearTiles(int x, int y){
 		int count = 0;
 		collector.Clear();
-		int num = 0;
+		int groupSize = 0;
 		
-		// num is the size of the connected group, not the length of a line. The shape checks below
-		// decide which pattern it actually forms.
-		num = CheckMatch(x, y);
+		// groupSize is the size of the connected group, not the length of a line. The shape checks
+		// below decide which pattern it actually forms.
+		groupSize = CheckMatch(x, y);
 		bool squareMatch = false;
 		bool tMatch = false;
 		bool lMatch = false;
@@ -1195,10 +1195,10 @@ public class GridController : MonoBehaviour {
 		Tile.UpgradeType grabbedType = Tile.UpgradeType.Regular;
 		Tile.TileType origType = Tile.TileType.Random;
 		int matchSize = 0;
-		if(num > 2){
+		if(groupSize > 2){
 			
 			//check for 5
-			if(num > 4){
+			if(groupSize > 4){
 				if(CheckDir(5, 1, 0, x, y)){ //horizontal
 					matchSize = 5;
 					horizCheck = true;
