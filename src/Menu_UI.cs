@@ -29,7 +29,7 @@ public class Menu_UI : MonoBehaviour
     /// -1 means no boost is armed; every slot lookup below relies on a non-negative value while a
     /// boost is active.
     /// </summary>
-    int activeBoostSlot;
+    int activeBoostSlot = -1;
     bool shovelActive;
     public bool sluiceActive;
 
@@ -45,6 +45,13 @@ public class Menu_UI : MonoBehaviour
         InputController.OnBoostUsed -= BoostUsed;
 
         ShovelController.OnShovelActivated -= ShovelActive;
+
+        // A HUD that goes away (a turn swaps it) disarms a boost still armed, so the input and the
+        // next HUD agree.
+        if (activeBoostSlot >= 0)
+        {
+            DeactivateBoost();
+        }
     }
 
     // Use this for initialization

@@ -53,6 +53,21 @@ public class OrientationTests
 	}
 
 	[Fact]
+	public void ABoostArmedBeforeATurnIsLetGoSoTheNextTapIsPlainAndTheBoostStaysInItsSlot()
+	{
+		using(GameRun game = new GameRun().Start())
+		{
+			game.Get<PlayerData>("GameManager").levelProgress = 2;
+			game.Run("wait 2", "click Play", "wait 3", "click Level 1", "wait 1", "click Tabs/Boosts/Button", "click Grid/tnt", Play, "wait 3");
+			game.Run("click Slot 0", "tilt landscape", "wait 1", "tap 4 4", "wait 3");
+			Assert.Empty(Engine.errors);
+			Assert.False(game.Get<InputController>("GameCamera").boostInput);
+			Assert.Equal("Boost t_Boost_Dymanite\n", game.Run("show UI SP Landscape/Active Boosts/Slot 0/Boost"));
+			Assert.Equal("0", Label("UI SP Landscape/Score/Amount"));
+		}
+	}
+
+	[Fact]
 	public void ALevelStartedSidewaysOpensTheLandscapeHud()
 	{
 		using(GameRun game = new GameRun().Start())
